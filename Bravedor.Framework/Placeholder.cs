@@ -1,0 +1,1 @@
+namespace Bravedor { public class Placeholder { } }
