@@ -1,0 +1,11 @@
+using System;
+
+namespace Bravedor.Outlook.Service.Interfaces
+{
+    /// <summary>
+    /// Reads history XML files.
+    /// </summary>
+    public interface IHistoryXMLReaderService
+    {
+    }
+}

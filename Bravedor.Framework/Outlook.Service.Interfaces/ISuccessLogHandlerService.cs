@@ -1,0 +1,11 @@
+using System;
+
+namespace Bravedor.Outlook.Service.Interfaces
+{
+    /// <summary>
+    /// Handles the log of histories that were recorded.
+    /// </summary>
+    public interface ISuccessLogHandlerService
+    {
+    }
+}
