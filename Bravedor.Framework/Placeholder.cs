@@ -1,1 +1,0 @@
-namespace Bravedor { public class Placeholder { } }

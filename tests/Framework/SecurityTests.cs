@@ -1,0 +1,51 @@
+using System.Text;
+using Bravedor.Security.Cryptography;
+using Bravedor.Shared.Encryption;
+using Bravedor.Shared.Utilities;
+using Xunit;
+
+namespace Bravedor.Tests.Framework
+{
+    using Security = Bravedor.Security.Cryptography.Security;
+
+    /// <summary>
+    /// The encodings of database information, message files and settings on the wire.
+    /// </summary>
+    public class SecurityTests
+    {
+        [Fact]
+        public void SecurityDecryptsTheTextItEncrypted()
+        {
+            Security security;
+            DebugHelper.InitDebugSession(out security);
+            string info = "host|Bravedor Db|user|pässwörd|True";
+
+            string cipher = security.EncryptToString(info);
+
+            Assert.NotEqual(info, cipher);
+            Assert.Equal(info, security.Decrypt(cipher));
+        }
+
+        [Fact]
+        public void SecurityDecryptsTheBytesItEncrypted()
+        {
+            Security security;
+            DebugHelper.InitDebugSession(out security);
+            byte[] message = Encoding.ASCII.GetBytes("From: a@example.com\r\nSubject: merge\r\n\r\nbody");
+
+            byte[] cipher = security.Encrypt(message);
+
+            Assert.NotEqual(message, cipher);
+            Assert.Equal(Encoding.ASCII.GetString(message), security.Decrypt(HexEncoding.ToString(cipher)));
+        }
+
+        [Fact]
+        public void BlowFishDecryptsEachBlockOfAStandardVector()
+        {
+            // Eric Young's Blowfish test set: key 0123456789ABCDEF, clear 1111111111111111, cipher 61F9C3802281B096.
+            BlowFish blowFish = new BlowFish("0123456789ABCDEF");
+
+            Assert.Equal(new string('\x11', 16), blowFish.Decrypt_ECB("61F9C3802281B096" + "61f9c3802281b096"));
+        }
+    }
+}
