@@ -1,2 +1,0 @@
-// Stand-in for Microsoft Office interop: filled by the Office stand-in work.
-namespace Microsoft.Office.Core { }
