@@ -4,7 +4,6 @@ using Bravedor.Outlook.Service.Shared;
 using Bravedor.Outlook.Service.Interfaces;
 
 using Microsoft.Web.Services2;
-using Microsoft.Web.Services2.Security.Tokens;
 using System.Security.Cryptography.X509Certificates;
 
 

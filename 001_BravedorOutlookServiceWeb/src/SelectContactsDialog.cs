@@ -190,7 +190,7 @@ namespace Bravedor.Outlook.Service.Web
 		private ColumnLookupSortType sortColumn = ColumnLookupSortType.Contact;
         private string FROM_CONTACT_COLUMN_NAME = "contactColumn";
         private string FROM_COMPANY_COLUMN_NAME = "companyColumn";
-        private string FROM_EMAIL_COLUMN_NAME = "emailColumn";
+        private string FROM_EMAIL_COLUMN_NAME = "EmailColumn";
         private string ATTACH_CONTACT_COLUMN_NAME = "contactColumnA";
         private string ATTACH_COMPANY_COLUMN_NAME = "companyColumnA";
         private string ATTACH_EMAIL_COLUMN_NAME = "emailColumnA";

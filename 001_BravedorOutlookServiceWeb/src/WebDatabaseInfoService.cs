@@ -91,7 +91,7 @@ namespace Bravedor.Outlook.Service.Web
                 IDatabaseInfo databaseInfo = configService.Database;
                 // Keys match DatabaseInfoNames, so the result can be passed back to
                 // CreateIDatabaseInfo unchanged.
-                Dictionary<string, string> dict = new Dictionary<string, string>(new KeyValuePair<string, string>[]
+                Dictionary<string, string> dict = System.Linq.Enumerable.ToDictionary(new KeyValuePair<string, string>[]
                                     {new KeyValuePair<string, string>(HOST, databaseInfo.Host), 
                                      new KeyValuePair<string, string>(DATABASE, databaseInfo.Database), 
                                      new KeyValuePair<string, string>(USERNAME, databaseInfo.UserName),
@@ -99,7 +99,7 @@ namespace Bravedor.Outlook.Service.Web
                                      new KeyValuePair<string, string>(URL, ((WebDatabaseInfo)databaseInfo).Url), 
                                      new KeyValuePair<string, string>(VIRTUAL, ((WebDatabaseInfo)databaseInfo).VirtualFolderName),
                                      new KeyValuePair<string, string>(DEFAULTDATABASE, databaseInfo.DefaultDatabase.ToString())
-                                    });
+                                    }, p => p.Key, p => p.Value);
                 return dict;
             }
         }

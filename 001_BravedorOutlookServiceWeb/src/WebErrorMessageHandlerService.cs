@@ -24,6 +24,8 @@ namespace Bravedor.Outlook.Service.Web
             serviceProvider = services;
         }
 
+        private IServiceProvider serviceProvider;
+
         private const int FILE_NOT_FOUND_FAILURE_MAX_ATTEMPTS = 5;
         private const int SCHEMA_VALIDATION_FAILURE_MAX_ATTEMPTS = 5;
 

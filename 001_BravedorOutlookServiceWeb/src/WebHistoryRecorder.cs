@@ -17,6 +17,8 @@ using Bravedor.Shared.Localization;
 
 namespace Bravedor.Outlook.Service.Web
 {
+    using Security = Bravedor.Security.Cryptography.Security;
+
     /// <summary>
 	/// Summary description for WebHistoryRecorder.
 	/// </summary>

@@ -108,13 +108,8 @@ namespace Bravedor.Outlook.Service.Web
                 {
                     defaultKey = "1";
                 }
-                // The slot name is tried with a leading backslash first, then as it is. The result
-                // is null when the slot is missing or has no host.
-                RegistryKey defaultAddressBook = apfwRootKey.OpenSubKey(@"\" + defaultKey.ToString());
-                if (defaultAddressBook == null)
-                {
-                    defaultAddressBook = apfwRootKey.OpenSubKey(defaultKey.ToString());
-                }
+                // The result is null when the slot is missing or has no host.
+                RegistryKey defaultAddressBook = apfwRootKey.OpenSubKey(defaultKey.ToString());
                 return this.CreateDatabaseInfoFromKeyValues(defaultAddressBook, true);
             }
         }
