@@ -61,7 +61,6 @@ namespace Bravedor.Shared
         public void Close()
         {
             File.Delete(UriFile);
-            channel.StopListening(null);
             ChannelServices.UnregisterChannel(channel);
             channel = null;
         }
