@@ -74,7 +74,7 @@ namespace Bravedor.Outlook.Service.Shared
                 writer.WriteEndElement();
 
                 writer.WriteStartElement("message");
-                writer.WriteAttributeString("delivered", XmlConvert.ToString(new DateTimeOffset(messageInfo.MessageDeliveryTime)));
+                writer.WriteAttributeString("delivered", XmlConvert.ToString(messageInfo.MessageDeliveryTime, XmlDateTimeSerializationMode.Local));
                 writer.WriteElementString("subject", messageInfo.Subject);
                 if (!formatOptions.Equals(HistoryFormatOptions.SubjectOnly) && messageInfo.Body != null)
                 {
