@@ -2,6 +2,7 @@
 // enumerations that the mail merger uses. Command bars are plain objects; the stand-in Word shows the buttons of
 // its "Menu Bar" (and of the pop-up menus on it) in each document window, and a click there raises Click.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -336,5 +337,49 @@ namespace Microsoft.Office.Core
         {
             get { return controls; }
         }
+    }
+
+    /// <summary>
+    /// The custom properties of a document (kept while it is open).
+    /// </summary>
+    public class DocumentProperties : IEnumerable
+    {
+        private List<DocumentProperty> list = new List<DocumentProperty>();
+
+        /// <summary>
+        /// Enumerates the properties.
+        /// </summary>
+        public IEnumerator GetEnumerator()
+        {
+            return list.GetEnumerator();
+        }
+
+        /// <summary>
+        /// Adds a property.
+        /// </summary>
+        public DocumentProperty Add(string Name, bool LinkToContent, object Type, object Value)
+        {
+            DocumentProperty property = new DocumentProperty();
+            property.Name = Name;
+            property.Value = Value;
+            list.Add(property);
+            return property;
+        }
+    }
+
+    /// <summary>
+    /// One custom property.
+    /// </summary>
+    public class DocumentProperty
+    {
+        /// <summary>
+        /// Its name.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Its value.
+        /// </summary>
+        public object Value { get; set; }
     }
 }

@@ -141,6 +141,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         private Application application;
         private byte[] bytes;
+        private Microsoft.Office.Core.DocumentProperties properties = new Microsoft.Office.Core.DocumentProperties();
 
         internal StandInWindow Form;
 
@@ -169,6 +170,14 @@ namespace Microsoft.Office.Interop.Excel
         /// False once the workbook changed.
         /// </summary>
         public bool Saved { get; set; }
+
+        /// <summary>
+        /// Custom properties (a DocumentProperties).
+        /// </summary>
+        public object CustomDocumentProperties
+        {
+            get { return properties; }
+        }
 
         /// <summary>
         /// Writes the workbook to a file, keeping its own path.

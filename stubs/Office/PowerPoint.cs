@@ -153,6 +153,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
         private Application application;
         private byte[] bytes;
+        private Microsoft.Office.Core.DocumentProperties properties = new Microsoft.Office.Core.DocumentProperties();
 
         internal StandInWindow Form;
 
@@ -174,6 +175,14 @@ namespace Microsoft.Office.Interop.PowerPoint
         public string Name
         {
             get { return Path.GetFileName(FullName); }
+        }
+
+        /// <summary>
+        /// Custom properties (a DocumentProperties).
+        /// </summary>
+        public object CustomDocumentProperties
+        {
+            get { return properties; }
         }
 
         /// <summary>

@@ -106,6 +106,7 @@ namespace Microsoft.Office.StandIn
                     }
                 };
                 window.Show();
+                window.textBox.Select(0, 0);
             });
             return window;
         }

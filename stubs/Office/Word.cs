@@ -482,6 +482,7 @@ namespace Microsoft.Office.Interop.Word
         private Application application;
         private string path;
         private bool closing;
+        private Microsoft.Office.Core.DocumentProperties properties = new Microsoft.Office.Core.DocumentProperties();
 
         internal _Document(Application app, string name, string fullPath)
         {
@@ -528,6 +529,14 @@ namespace Microsoft.Office.Interop.Word
         public void Activate()
         {
             ActiveWindow.Activate();
+        }
+
+        /// <summary>
+        /// Custom properties (a DocumentProperties).
+        /// </summary>
+        public object CustomDocumentProperties
+        {
+            get { return properties; }
         }
 
         /// <summary>
@@ -582,10 +591,10 @@ namespace Microsoft.Office.Interop.Word
             TakeText();
             if (FileFormat is WdSaveFormat && (WdSaveFormat)FileFormat == WdSaveFormat.wdFormatFilteredHTML)
             {
-                File.WriteAllText(file, ToHtml(file), System.Text.Encoding.UTF8);
+                File.WriteAllText(file, ToHtml(file), new UTF8Encoding(false));
                 return;
             }
-            File.WriteAllText(file, ToFileText(), System.Text.Encoding.UTF8);
+            File.WriteAllText(file, ToFileText(), new UTF8Encoding(false));
             path = file;
             Name = System.IO.Path.GetFileName(file);
             Saved = true;
@@ -610,7 +619,7 @@ namespace Microsoft.Office.Interop.Word
             {
                 file = System.IO.Path.Combine(folder, System.IO.Path.GetFileNameWithoutExtension(file) + " " + i + ".txt");
             }
-            File.WriteAllText(file, ResultText(), System.Text.Encoding.UTF8);
+            File.WriteAllText(file, ResultText(), new UTF8Encoding(false));
         }
 
         /// <summary>
