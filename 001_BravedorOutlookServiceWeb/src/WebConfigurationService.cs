@@ -15,7 +15,7 @@ namespace Bravedor.Outlook.Service.Web
         public WebConfigurationService(IServiceProvider services) : base(services){ }
 
         //all config services have the same values but in different places
-        private const string REGISTRY_KEY = @"Software\Bravedor\APFWOutlookAddressBooks\1";
+        private const string REGISTRY_KEY = @"Software\Bravedor\OutlookHistoryService\Web";
         protected override string RegistryKey
         {
             get { return REGISTRY_KEY; }

@@ -51,6 +51,8 @@ namespace Bravedor.Outlook.Service.Web
                 }
 
                 string[] allAddressBooks = apfwRootKey.GetSubKeyNames();
+                // In slot order, which mono's registry does not keep.
+                Array.Sort(allAddressBooks);
                 int defaultKey = 0;
                 int tmp;
 
