@@ -49,13 +49,16 @@ namespace Bravedor.StandInServer
         }
 
         /// <summary>
-        /// True when user and password are those of a user of database (database and user names without case).
+        /// True when user and password are those of a user of database (database and user names
+        /// without case). The password may come plain or encrypted, as the registry and the AMM file
+        /// keep it.
         /// </summary>
         public bool IsUser(string database, string user, string password)
         {
+            string decrypted = Decrypt(password);
             lock (sync)
             {
-                return Read("users.txt").Any(r => Same(r[0], database) && Same(r[1], user) && r[2] == password);
+                return Read("users.txt").Any(r => Same(r[0], database) && Same(r[1], user) && (r[2] == password || r[2] == decrypted));
             }
         }
 
@@ -64,9 +67,10 @@ namespace Bravedor.StandInServer
         /// </summary>
         public string DatabaseOfUser(string user, string password)
         {
+            string decrypted = Decrypt(password);
             lock (sync)
             {
-                string[] row = Read("users.txt").FirstOrDefault(r => Same(r[1], user) && r[2] == password);
+                string[] row = Read("users.txt").FirstOrDefault(r => Same(r[1], user) && (r[2] == password || r[2] == decrypted));
                 return row == null ? null : row[0];
             }
         }
@@ -178,6 +182,27 @@ namespace Bravedor.StandInServer
                 string path = Path.Combine(dir, name);
                 File.WriteAllBytes(path, content);
                 return path;
+            }
+        }
+
+        /// <summary>
+        /// Decrypts what the clients encrypted with Security.EncryptToString; "" for null or what does not decrypt.
+        /// </summary>
+        public static string Decrypt(string cipherText)
+        {
+            if (string.IsNullOrEmpty(cipherText))
+            {
+                return string.Empty;
+            }
+            try
+            {
+                Bravedor.Security.Cryptography.Security security;
+                Bravedor.Security.Cryptography.DebugHelper.InitDebugSession(out security);
+                return security.Decrypt(cipherText);
+            }
+            catch (Exception)
+            {
+                return string.Empty;
             }
         }
 

@@ -290,7 +290,7 @@ namespace Bravedor.StandInServer
             }
             string database = logon[1];
             XmlDocument history = new XmlDocument();
-            history.LoadXml(Decrypt(Soap.ReadString(op, "historyXml")));
+            history.LoadXml(DataStore.Decrypt(Soap.ReadString(op, "historyXml")));
             XmlElement root = history.DocumentElement;
 
             List<ContactRecord> contacts = store.Contacts(database);
@@ -307,7 +307,7 @@ namespace Bravedor.StandInServer
             string sentAddresses = Soap.ReadString(op, "addresses");
             if (sentAddresses != null)
             {
-                addresses.AddRange(Decrypt(sentAddresses).Split('|'));
+                addresses.AddRange(DataStore.Decrypt(sentAddresses).Split('|'));
             }
             OutlookRecipient[] from = Soap.Read<OutlookRecipient[]>(op, "from") ?? new OutlookRecipient[0];
             if (root.GetAttribute("recordToSenderAddress") == "true")
@@ -330,8 +330,8 @@ namespace Bravedor.StandInServer
             values["format"] = root.GetAttribute("format");
             values["private"] = root.GetAttribute("private");
             values["delivered"] = Soap.ReadString(op, "deliveryTime");
-            values["subject"] = subject != null ? Decrypt(subject) : root.SelectSingleNode("message/subject")?.InnerText;
-            values["body"] = body != null ? Decrypt(body) : root.SelectSingleNode("message/body")?.InnerText;
+            values["subject"] = subject != null ? DataStore.Decrypt(subject) : root.SelectSingleNode("message/subject")?.InnerText;
+            values["body"] = body != null ? DataStore.Decrypt(body) : root.SelectSingleNode("message/body")?.InnerText;
             values["from"] = Recipients(from);
             values["to"] = Recipients(Soap.Read<OutlookRecipient[]>(op, "to"));
             values["cc"] = Recipients(Soap.Read<OutlookRecipient[]>(op, "cc"));
@@ -341,14 +341,14 @@ namespace Bravedor.StandInServer
 
         /// <summary>
         /// Records a mail-merge history (regarding, details, type, attachment) for the contacts with
-        /// the given ids. The password may come encrypted, as the AMM file holds it, or plain.
+        /// the given ids.
         /// </summary>
         private string WriteHistory2(XmlElement op)
         {
             string database = Soap.ReadString(op, "database");
             string user = Soap.ReadString(op, "user");
             string password = Soap.ReadString(op, "password") ?? string.Empty;
-            if (!store.IsUser(database, user, password) && !store.IsUser(database, user, Decrypt(password)))
+            if (!store.IsUser(database, user, password))
             {
                 return InvalidLogon;
             }
@@ -383,7 +383,7 @@ namespace Bravedor.StandInServer
         /// </summary>
         private string[] Logon(string dbInfo)
         {
-            string[] fields = Decrypt(dbInfo).Split('|');
+            string[] fields = DataStore.Decrypt(dbInfo).Split('|');
             if (fields.Length >= 4 && store.IsUser(fields[1], fields[2], fields[3]))
             {
                 return fields;
@@ -436,27 +436,6 @@ namespace Bravedor.StandInServer
         private static string Recipients(OutlookRecipient[] recipients)
         {
             return recipients == null ? string.Empty : string.Join("; ", recipients.Select(r => r.Name + " <" + r.EmailAddress + ">"));
-        }
-
-        /// <summary>
-        /// Decrypts what the clients encrypted with Security.EncryptToString; "" for null or what does not decrypt.
-        /// </summary>
-        private static string Decrypt(string cipherText)
-        {
-            if (string.IsNullOrEmpty(cipherText))
-            {
-                return string.Empty;
-            }
-            try
-            {
-                Bravedor.Security.Cryptography.Security security;
-                Bravedor.Security.Cryptography.DebugHelper.InitDebugSession(out security);
-                return security.Decrypt(cipherText);
-            }
-            catch (Exception)
-            {
-                return string.Empty;
-            }
         }
     }
 }
