@@ -265,14 +265,14 @@ namespace Bravedor.Framework.MailMerge
         }
 
         /// <summary>
-        /// Adds a document at the end of another, after a page break.
+        /// Adds a document at the end of another, after a page break (a form feed beginning a line).
         /// </summary>
         private void Append(WORD.Document target, WORD.Document source)
         {
             WORD.Range content = target.Content;
             if (content.Text.Length > 0)
             {
-                content.InsertAfter("\f");
+                content.InsertAfter("\n\f");
             }
             object end = target.Content.End;
             target.Range(ref end, ref end).FormattedText = source.Content.FormattedText;

@@ -1,6 +1,6 @@
 // Stand-in for Microsoft Office: the plain window that the stand-in Word, Excel and PowerPoint show for
-// each open document when their application is visible. All windows live on one thread of their own,
-// which keeps the process alive (as the real Office programs outlive their caller) until the last one closes.
+// each open document when their application is visible. All windows live on one UI thread: the calling
+// program's, else one of their own that keeps the process alive until the last window closes.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -38,7 +38,7 @@ namespace Microsoft.Office.StandIn
             textBox.ReadOnly = !editable;
             textBox.Dock = DockStyle.Fill;
             textBox.Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 10f);
-            SetText(text);
+            SetText(text, 0);
             textBox.TextChanged += delegate
             {
                 if (!settingText && TextEdited != null)
@@ -54,13 +54,27 @@ namespace Microsoft.Office.StandIn
         }
 
         /// <summary>
-        /// Runs an action on the window thread, starting that thread first if needed.
+        /// Runs an action on the window thread: the thread of the calling program's first open form, as
+        /// mono's X11 forms are not reliable with two UI threads; without one, a thread of its own.
         /// </summary>
-        public static void Run(MethodInvoker action)
+        private static void Run(MethodInvoker action)
         {
+            Control target;
             lock (typeof(StandInWindow))
             {
-                if (uiThread == null)
+                if (marshal == null || marshal.IsDisposed)
+                {
+                    marshal = null;
+                    foreach (Form form in Application.OpenForms)
+                    {
+                        if (!(form is StandInWindow) && form.IsHandleCreated)
+                        {
+                            marshal = form;
+                            break;
+                        }
+                    }
+                }
+                if (marshal == null)
                 {
                     ManualResetEvent ready = new ManualResetEvent(false);
                     uiThread = new Thread(delegate()
@@ -76,10 +90,11 @@ namespace Microsoft.Office.StandIn
                     uiThread.Start();
                     ready.WaitOne();
                 }
+                target = marshal;
             }
-            if (marshal.InvokeRequired)
+            if (target.InvokeRequired)
             {
-                marshal.Invoke(action);
+                target.Invoke(action);
             }
             else
             {
@@ -99,10 +114,11 @@ namespace Microsoft.Office.StandIn
                 openWindows++;
                 window.FormClosed += delegate
                 {
-                    if (--openWindows == 0)
+                    if (--openWindows == 0 && Thread.CurrentThread == uiThread)
                     {
                         Application.ExitThread();
                         uiThread = null;
+                        marshal = null;
                     }
                 };
                 window.Show();
@@ -112,29 +128,50 @@ namespace Microsoft.Office.StandIn
         }
 
         /// <summary>
+        /// Runs an action on this window's thread (nothing once the window is closed).
+        /// </summary>
+        private void OnThread(MethodInvoker action)
+        {
+            if (IsDisposed)
+            {
+                return;
+            }
+            if (InvokeRequired)
+            {
+                Invoke(action);
+            }
+            else
+            {
+                action();
+            }
+        }
+
+        /// <summary>
         /// The text shown, with "\n" line ends.
         /// </summary>
         public string GetText()
         {
             string text = null;
-            Run(delegate { text = textBox.Text.Replace("\r\n", "\n"); });
+            OnThread(delegate { text = textBox.Text.Replace("\r\n", "\n"); });
             return text;
         }
 
         /// <summary>
-        /// Shows a text given with "\n" line ends.
+        /// Shows a text given with "\n" line ends, the caret at a position in it.
         /// </summary>
-        public void SetText(string text)
+        public void SetText(string text, int caret)
         {
             MethodInvoker set = delegate
             {
                 settingText = true;
                 textBox.Text = text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
+                caret = Math.Min(caret, text.Length);
+                textBox.Select(caret + CountNewLines(text, 0, caret) * (Environment.NewLine.Length - 1), 0);
                 settingText = false;
             };
             if (textBox.IsHandleCreated)
             {
-                Run(set);
+                OnThread(set);
             }
             else
             {
@@ -148,7 +185,7 @@ namespace Microsoft.Office.StandIn
         public void GetSelection(out int start, out int length)
         {
             int s = 0, l = 0;
-            Run(delegate
+            OnThread(delegate
             {
                 int newLine = Environment.NewLine.Length - 1;
                 string text = textBox.Text;
@@ -183,7 +220,7 @@ namespace Microsoft.Office.StandIn
         /// </summary>
         public void SetButtons(IList<KeyValuePair<string, MethodInvoker>> list)
         {
-            Run(delegate
+            OnThread(delegate
             {
                 buttons.Controls.Clear();
                 foreach (KeyValuePair<string, MethodInvoker> pair in list)
@@ -192,7 +229,14 @@ namespace Microsoft.Office.StandIn
                     button.Text = pair.Key.Replace("&", string.Empty);
                     button.AutoSize = true;
                     MethodInvoker click = pair.Value;
-                    button.Click += delegate { click(); };
+                    button.Click += delegate
+                    {
+                        click();
+                        if (!IsDisposed)
+                        {
+                            textBox.Focus();
+                        }
+                    };
                     buttons.Controls.Add(button);
                 }
             });
@@ -203,7 +247,7 @@ namespace Microsoft.Office.StandIn
         /// </summary>
         public void SetTitle(string title)
         {
-            Run(delegate { Text = title; });
+            OnThread(delegate { Text = title; });
         }
 
         /// <summary>
@@ -211,7 +255,7 @@ namespace Microsoft.Office.StandIn
         /// </summary>
         public void BringUp()
         {
-            Run(delegate { Activate(); });
+            OnThread(delegate { Activate(); });
         }
 
         /// <summary>
@@ -219,7 +263,7 @@ namespace Microsoft.Office.StandIn
         /// </summary>
         public void CloseWindow()
         {
-            Run(delegate { Close(); });
+            OnThread(delegate { Close(); });
         }
 
         /// <summary>
@@ -230,7 +274,7 @@ namespace Microsoft.Office.StandIn
             get
             {
                 int handle = 0;
-                Run(delegate { handle = Handle.ToInt32(); });
+                OnThread(delegate { handle = Handle.ToInt32(); });
                 return handle;
             }
         }

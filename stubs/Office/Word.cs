@@ -10,7 +10,7 @@
 // SaveAs writes that file (wdFormatFilteredHTML writes HTML, pictures in a "name_files" folder beside it);
 // PrintOut writes the document's text with field values to the printer folder: the environment variable
 // OFFICE_STUB_PRINTER, else "OfficeStandIn/Printer" under the temp folder. Relative file names are taken
-// from the documents folder: OFFICE_STUB_DOCUMENTS, else "OfficeStandIn/Documents" under the temp folder.
+// from the current folder.
 // With Visible = true each open document has a window with its text (editable; the caret is the Selection)
 // and the buttons Save, Print, Print..., Quit and those of the "Menu Bar" command bar. Save raises
 // DocumentBeforeSave, the print buttons raise their command-bar Click and then DocumentBeforePrint,
@@ -249,17 +249,17 @@ namespace Microsoft.Office.Interop.Word
         }
 
         /// <summary>
-        /// Raises Quit and closes every document without saving.
+        /// Closes every document without saving and raises Quit.
         /// </summary>
         public void Quit(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
         {
-            if (quit != null)
-            {
-                quit();
-            }
             foreach (Document doc in documents.List.ToArray())
             {
                 doc.CloseDocument();
+            }
+            if (quit != null)
+            {
+                quit();
             }
         }
 
@@ -315,14 +315,14 @@ namespace Microsoft.Office.Interop.Word
         }
 
         /// <summary>
-        /// The folder a setting names, else a folder under the temp folder; created when missing.
+        /// The printer folder: OFFICE_STUB_PRINTER, else "OfficeStandIn/Printer" under the temp folder; created when missing.
         /// </summary>
-        internal static string Folder(string variable, string name)
+        internal static string PrinterFolder()
         {
-            string folder = Environment.GetEnvironmentVariable(variable);
+            string folder = Environment.GetEnvironmentVariable("OFFICE_STUB_PRINTER");
             if (string.IsNullOrEmpty(folder))
             {
-                folder = Path.Combine(Path.Combine(Path.GetTempPath(), "OfficeStandIn"), name);
+                folder = Path.Combine(Path.Combine(Path.GetTempPath(), "OfficeStandIn"), "Printer");
             }
             Directory.CreateDirectory(folder);
             return folder;
@@ -443,7 +443,7 @@ namespace Microsoft.Office.Interop.Word
 
         internal static string FullPath(string name)
         {
-            return Path.IsPathRooted(name) ? name : Path.Combine(Application.Folder("OFFICE_STUB_DOCUMENTS", "Documents"), name);
+            return Path.GetFullPath(name);
         }
 
         private Document Opened(Document doc)
@@ -613,7 +613,7 @@ namespace Microsoft.Office.Interop.Word
             ref object PrintZoomRow, ref object PrintZoomPaperWidth, ref object PrintZoomPaperHeight)
         {
             TakeText();
-            string folder = Application.Folder("OFFICE_STUB_PRINTER", "Printer");
+            string folder = Application.PrinterFolder();
             string file = System.IO.Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff ") + System.IO.Path.GetFileNameWithoutExtension(Name) + ".txt");
             for (int i = 2; File.Exists(file); i++)
             {
@@ -673,12 +673,15 @@ namespace Microsoft.Office.Interop.Word
             return shape;
         }
 
-        internal void Changed()
+        /// <summary>
+        /// Marks the document changed and shows the new text, the caret at the position given (else at the start).
+        /// </summary>
+        internal void Changed(int caret = 0)
         {
             Saved = false;
             if (Form != null)
             {
-                Form.SetText(Body);
+                Form.SetText(Body, caret);
             }
         }
 
@@ -687,40 +690,46 @@ namespace Microsoft.Office.Interop.Word
         /// </summary>
         internal void TakeText()
         {
-            if (Form != null)
+            string text = Form != null ? Form.GetText() : null;
+            if (text != null)
             {
-                Body = Form.GetText();
+                Body = text;
             }
         }
 
         internal void Load(string file)
         {
             string[] lines = File.ReadAllText(file, System.Text.Encoding.UTF8).Replace("\r\n", "\n").Split('\n');
-            StringBuilder body = new StringBuilder();
-            string section = null;
-            foreach (string line in lines)
+            int bodyEnd = Array.IndexOf(lines, VariablesHeader);
+            if (bodyEnd < 0)
             {
+                bodyEnd = Array.IndexOf(lines, PicturesHeader);
+            }
+            if (bodyEnd < 0)
+            {
+                bodyEnd = lines[lines.Length - 1].Length == 0 ? lines.Length - 1 : lines.Length;
+            }
+            Body = string.Join("\n", lines, 0, Math.Max(bodyEnd, 0));
+            string section = null;
+            for (int i = bodyEnd; i < lines.Length; i++)
+            {
+                string line = lines[i];
                 int equals = line.IndexOf('=');
                 if (line == VariablesHeader || line == PicturesHeader)
                 {
                     section = line;
                 }
-                else if (section == null)
-                {
-                    body.Append(body.Length > 0 || line.Length > 0 ? line + "\n" : string.Empty);
-                }
                 else if (equals > 0 && section == VariablesHeader)
                 {
                     VariableValues[Unescape(line.Substring(0, equals))] = Unescape(line.Substring(equals + 1));
                 }
-                else if (equals > 0)
+                else if (equals > 0 && section == PicturesHeader)
                 {
                     string[] parts = line.Substring(equals + 1).Split('|');
                     string id = line.Substring(0, equals);
                     Pictures[id] = new InlineShape(this, id, Unescape(parts[0]), Convert.FromBase64String(parts[parts.Length - 1]));
                 }
             }
-            Body = body.ToString().TrimEnd('\n');
         }
 
         private string ToFileText()

@@ -95,7 +95,7 @@ namespace Microsoft.Office.Interop.Word
         {
             document.Body = document.Body.Insert(End, Text);
             End += Text.Length;
-            document.Changed();
+            document.Changed(End);
         }
 
         internal void Replace(string text)
@@ -103,7 +103,7 @@ namespace Microsoft.Office.Interop.Word
             document.TakeText();
             document.Body = document.Body.Substring(0, Start) + text + document.Body.Substring(Math.Min(End, document.Body.Length));
             End = Start + text.Length;
-            document.Changed();
+            document.Changed(End);
         }
     }
 

@@ -45,7 +45,7 @@ namespace Bravedor.Tests.MailMerge
                 manager.Merge(template);
 
                 WORD.Document doc = manager.WordApp.ActiveDocument;
-                Assert.Equal("Dear Ann (First name),\nfrom Me\fDear Bob (First name),\nfrom Me", doc.Content.Text);
+                Assert.Equal("Dear Ann (First name),\nfrom Me\n\fDear Bob (First name),\nfrom Me", doc.Content.Text);
                 string docId = doc.Variables["BRAVEDOR:DocumentId"].Value;
                 Assert.Same(info.MergeContacts, ((DocumentContact)manager.openDocuments[docId]).Contacts);
                 Assert.Equal(new[] { "MailMergeInitializeText", "MergeStatusText", "MergeStatusText", "MergeCompletedText" }, ui.Keys.ToArray());
@@ -110,7 +110,7 @@ namespace Bravedor.Tests.MailMerge
                 manager.Merge(template);
 
                 WORD.Document doc = manager.WordApp.ActiveDocument;
-                Assert.Equal("Dear Ann (First name),\nfrom Me\fQuote Q-7 for Ann\n2\tW-1\tWidget\t1.50\t3.00", doc.Content.Text);
+                Assert.Equal("Dear Ann (First name),\nfrom Me\n\fQuote Q-7 for Ann\n2\tW-1\tWidget\t1.50\t3.00", doc.Content.Text);
                 Assert.Equal("True", doc.Variables["BRAVEDOR:ISQUOTEDOCUMENT"].Value);
             }
             finally
