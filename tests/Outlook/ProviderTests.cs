@@ -207,8 +207,14 @@ namespace Bravedor.Tests.Outlook
             WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
             IQuickAttachDialog dialog = ((IQuickAttachDlgService)provider.GetService(typeof(IQuickAttachDlgService))).QuickAttachDlg(provider);
 
-            WebProvider.WhenShown(form => form.Close());
+            Func<Exception> failure = HistoryServiceTests.Drive(form =>
+            {
+                form.Close();
+                return true;
+            });
+
             Assert.Empty(dialog.Launch(null));
+            Assert.Null(failure());
         }
 
         [Fact]
@@ -294,25 +300,6 @@ namespace Bravedor.Tests.Outlook
         internal static RegistryKey Slot(int slot)
         {
             return Registry.CurrentUser.OpenSubKey(WebOutlookAddressBookService.REGISTRY_KEY + "\\" + slot);
-        }
-
-        /// <summary>
-        /// Runs action on the next form that opens (a modal dialog shown on this thread).
-        /// </summary>
-        internal static void WhenShown(Action<Form> action)
-        {
-            int formsBefore = Application.OpenForms.Count;
-            Timer timer = new Timer();
-            timer.Interval = 200;
-            timer.Tick += (sender, e) =>
-            {
-                if (Application.OpenForms.Count > formsBefore)
-                {
-                    timer.Stop();
-                    action(Application.OpenForms[Application.OpenForms.Count - 1]);
-                }
-            };
-            timer.Start();
         }
     }
 }

@@ -1,0 +1,275 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Bravedor.Outlook.Service.Interfaces;
+using Bravedor.Outlook.Service.Shared;
+using Bravedor.Outlook.Service.Web;
+using Bravedor.Outlook.Service.Web.Controls;
+using Bravedor.Outlook.Service.Web.OutlookHistoryService;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Bravedor.Tests.Outlook
+{
+    /// <summary>
+    /// The web history provider's jobs that call the history service (the stand-in server):
+    /// recording a queued history, the contact picker and the new contact.
+    /// </summary>
+    [Collection("Web provider")]
+    public class HistoryServiceTests
+    {
+        private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "data", "001");
+
+        [Fact]
+        public void QueuedHistoryReachesTheServerAndComesBackAsAGuid()
+        {
+            WebProvider.Reset("Sales");
+            WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
+            EmailHistoryInfo info = Queue(provider, "known.eml");
+
+            Guid id = new Guid(Recorder(provider).Record(info));
+
+            Assert.NotEqual(Guid.Empty, id);
+            Assert.False(File.Exists(info.DataFileName));
+            Assert.False(File.Exists(info.MessageFileLocation));
+        }
+
+        [Fact]
+        public void RecordMapsEachServerAnswerToItsException()
+        {
+            WebProvider.Reset("Sales");
+            WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
+            bool retry;
+
+            Exception e = Assert.Throws<NoContactsFoundException>(() => Recorder(provider).Record(Queue(provider, "unknown.eml")));
+            Assert.Equal("No contact was found to record the history to.",
+                ((IErrorMessageHandlerService)provider.GetService(typeof(IErrorMessageHandlerService))).ProcessErrorEvent(e, 1, DateTime.Now, out retry));
+            Assert.False(retry);
+
+            EmailHistoryInfo other = Queue(provider, "known.eml");
+            other.DatabaseInformation = new WebDatabaseInfo(WebProvider.ServerHost, "Sales", "zoe", "x", false, WebProvider.ServerUrl, "");
+            Assert.Same(other.DatabaseInformation, Assert.Throws<AddressBookEntryNotFoundException>(() => Recorder(provider).Record(other)).AdrressBook);
+
+            EmailHistoryInfo empty = Queue(provider, "known.eml");
+            File.WriteAllText(empty.DataFileName, "");
+            Assert.Equal("ZeroLengthEncrypedFileStringException", Assert.ThrowsAny<Exception>(() => Recorder(provider).Record(empty)).GetType().Name);
+            Assert.Throws<FileNotFoundException>(() => Recorder(provider).Record(empty));
+
+            WebProvider.Reset("Sales");
+            using (RegistryKey slot = Registry.CurrentUser.OpenSubKey(WebOutlookAddressBookService.REGISTRY_KEY + "\\1", true))
+            {
+                slot.SetValue("password", "wrong");
+            }
+            provider = new WebHistoryQueueProvider();
+            Assert.Equal("Bravedor.Framework.InvalidLogonException",
+                Assert.Throws<HistoryException>(() => Recorder(provider).Record(Queue(provider, "known.eml"))).ErrorType);
+        }
+
+        [Fact]
+        public void ContactPickerPagesSearchesSortsFiltersAndRecords()
+        {
+            WebProvider.Reset("Sales");
+            WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
+            EmailHistoryInfo info = Queue(provider, "known.eml");
+            info.MessageInfo = Headers(info);
+            Func<Exception> failure = Drive(form =>
+            {
+                if (!(form is SelectContactsDialog))
+                {
+                    return false;
+                }
+                DataGridView from = Find<DataGridView>(form, "gridFrom");
+                DataGridView attach = Find<DataGridView>(form, "gridAttach");
+                PagedDataPager pager = Find<PagedDataPager>(form, "pagedDataPager1");
+                WaitFor(() => from.Rows.Count == 20 && attach.Rows.Count == 1, 0);
+                Assert.Equal("tess.tester@example.org", Contact(attach.Rows[0]).EmailAddress);
+                Assert.True(pager.TotalPages >= 3);
+
+                string first = Contact(from.Rows[0]).LastName;
+                pager.CurrentPage = 2;
+                Assert.True(string.Compare(Contact(from.Rows[0]).LastName, first, StringComparison.Ordinal) > 0);
+
+                typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(from,
+                    new object[] { new DataGridViewCellMouseEventArgs(1, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+                string[] companies = from.Rows.Cast<DataGridViewRow>().Select(r => Contact(r).Company).ToArray();
+                Assert.Equal(companies.OrderBy(c => c, StringComparer.Ordinal), companies);
+
+                Find<TextBox>(form, "lookForTxt").Text = "Clark";
+                Find<Button>(form, "searchBtn").PerformClick();
+                Assert.True(from.Rows.Count > 0 && from.Rows.Cast<DataGridViewRow>().All(r => Contact(r).LastName == "Clark"));
+
+                WaitFor(() => false, 500);
+                Find<ComboBox>(form, "filterComboBox").SelectedIndex = 1;
+                string company = Find<ComboBox>(form, "CompanyOrGroupComboBox").SelectedItem.ToString();
+                WaitFor(() => from.Rows.Count > 0 && from.Rows.Cast<DataGridViewRow>().All(r => Contact(r).Company == company), 0);
+                Guid[] ofCompany = from.Rows.Cast<DataGridViewRow>().Select(r => Contact(r).ID).ToArray();
+                Find<ComboBox>(form, "filterComboBox").SelectedIndex = 2;
+                string group = Find<ComboBox>(form, "CompanyOrGroupComboBox").SelectedItem.ToString();
+                WaitFor(() => from.Rows.Count > 0 && !from.Rows.Cast<DataGridViewRow>().Select(r => Contact(r).ID).SequenceEqual(ofCompany), 0);
+                Assert.Equal("Key Accounts", group);
+
+                from.Rows[0].Selected = true;
+                Find<Button>(form, "buttonAddSelected").PerformClick();
+                Assert.Equal(2, attach.Rows.Count);
+                Find<CheckBox>(form, "privateCheckBox").Checked = true;
+                Find<Button>(form, "btnOK").PerformClick();
+                return true;
+            });
+
+            string answer = Recorder(provider).SelectContactsRecord(null, info);
+
+            Assert.Null(failure());
+            Assert.NotEqual(Guid.Empty, new Guid(answer));
+        }
+
+        [Fact]
+        public void NewContactIsCreatedOnTheServerAndAttached()
+        {
+            WebProvider.Reset("Sales");
+            WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
+            EmailHistoryInfo info = Queue(provider, "unknown.eml");
+            info.MessageInfo = Headers(info);
+            string email = Guid.NewGuid().ToString("N") + "@new.example";
+            Func<Exception> failure = Drive(form =>
+            {
+                if (form is NewContact)
+                {
+                    Assert.Equal("Tess", Find<TextBox>(form, "firstNameTxt").Text);
+                    Assert.Equal("tess.tester@example.org", Find<TextBox>(form, "emailTxt").Text);
+                    Find<TextBox>(form, "lastNameTxt").Text = "Newcomer";
+                    Find<TextBox>(form, "emailTxt").Text = email;
+                    form.AcceptButton.PerformClick();
+                    return false;
+                }
+                DataGridView attach = form is SelectContactsDialog ? Find<DataGridView>(form, "gridAttach") : null;
+                if (attach != null && attach.Rows.Cast<DataGridViewRow>().Any(r => Contact(r).EmailAddress == email))
+                {
+                    Assert.NotEqual(Guid.Empty, Contact(attach.Rows[attach.Rows.Count - 1]).ID);
+                    Find<Button>(form, "btnOK").PerformClick();
+                    return true;
+                }
+                return false;
+            });
+
+            string answer = Recorder(provider).CreateNewContactRecord(null, info);
+
+            Assert.Null(failure());
+            Assert.NotEqual(Guid.Empty, new Guid(answer));
+        }
+
+        /// <summary>
+        /// Queues a copy of a message with its history data file, as the add-in does for a sent e-mail
+        /// recorded to its recipients (the message's headers are read when it is recorded).
+        /// </summary>
+        private static EmailHistoryInfo Queue(WebHistoryQueueProvider provider, string message)
+        {
+            IConfigurationService config = (IConfigurationService)provider.GetService(typeof(IConfigurationService));
+            EmailHistoryInfo info = new EmailHistoryInfo();
+            info.DatabaseInformation = config.Database;
+            info.HistoryFormatOptions = HistoryFormatOptions.SubjectAndMessage;
+            info.RecordToEmailAddresses = true;
+            info.DataFileName = Path.GetTempFileName();
+            info.MessageFileLocation = Path.GetTempFileName();
+            File.Copy(Path.Combine(Data, message), info.MessageFileLocation, true);
+            EmailMessageInfo read = new EmailMessageInfo();
+            EmailMessageInfo.PopulateMessageInfo(info.MessageFileLocation, read, null);
+            ((IHistoryXMLWriterService)provider.GetService(typeof(IHistoryXMLWriterService))).CreateHistoryXMLFile(info.DataFileName,
+                info.MessageFileLocation, OutlookHistoryType.OutlookHistory, info.HistoryFormatOptions, false, false, false, true, false,
+                QuickAttachContactType.NoneSelected, false, new IContact[0], info.DatabaseInformation, read);
+            return info;
+        }
+
+        /// <summary>
+        /// The queued message's headers, which the add-in hands to the contact picker.
+        /// </summary>
+        private static EmailMessageInfo Headers(EmailHistoryInfo info)
+        {
+            EmailMessageInfo headers = new EmailMessageInfo();
+            EmailMessageInfo.PopulateMessageInfo(info.MessageFileLocation, headers, null);
+            return headers;
+        }
+
+        private static IRecordToDatabaseService Recorder(WebHistoryQueueProvider provider)
+        {
+            return (IRecordToDatabaseService)provider.GetService(typeof(IRecordToDatabaseService));
+        }
+
+        private static T Find<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
+        }
+
+        private static OutlookContact Contact(DataGridViewRow row)
+        {
+            return (OutlookContact)row.Tag;
+        }
+
+        /// <summary>
+        /// Handles the window messages (the service's answers among them) until condition holds, or
+        /// for the milliseconds given when it never does.
+        /// </summary>
+        private static void WaitFor(Func<bool> condition, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds > 0 ? milliseconds : 20000);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    Assert.True(milliseconds > 0, "timed out");
+                    return;
+                }
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Runs step on the topmost open form every 200 ms until it returns true. When it fails or
+        /// has not finished within 30 s, the failure is kept and the open forms are closed, so the
+        /// call that showed them returns.
+        /// </summary>
+        internal static Func<Exception> Drive(Func<Form, bool> step)
+        {
+            Exception failure = null;
+            DateTime end = DateTime.Now.AddSeconds(30);
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = 200;
+            timer.Tick += (sender, e) =>
+            {
+                timer.Stop();
+                if (Application.OpenForms.Count == 0)
+                {
+                    return;
+                }
+                Form top = Application.OpenForms[Application.OpenForms.Count - 1];
+                try
+                {
+                    if (failure == null && DateTime.Now > end)
+                    {
+                        throw new TimeoutException(top.Text + " still open");
+                    }
+                    if (failure != null)
+                    {
+                        top.Close();
+                        timer.Start();
+                    }
+                    else if (!step(top))
+                    {
+                        timer.Start();
+                    }
+                }
+                catch (Exception x)
+                {
+                    failure = failure ?? x;
+                    top.Close();
+                    timer.Start();
+                }
+            };
+            timer.Start();
+            return () => failure;
+        }
+    }
+}
