@@ -307,6 +307,8 @@ namespace BRAVEDORMailMerger
 
                     message.AlternateViews.Add(alternate);
                     message.IsBodyHtml = true;
+                    // mono sends a lone alternate view as the body, without its linked images (and outside the MIME parts)
+                    message.Body = string.Empty;
 
                     if (this.attachments != null && this.attachments.Count > 0)
                     {

@@ -1,0 +1,7 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Bravedor.Tests")]
+
+namespace BRAVEDORMailMerger.Properties
+{
+}
