@@ -95,11 +95,6 @@ namespace Microsoft.Office.Core
             return null;
         }
 
-        internal IEnumerable<CommandBar> Bars
-        {
-            get { return bars; }
-        }
-
         internal void OnChanged()
         {
             if (Changed != null)
@@ -175,7 +170,7 @@ namespace Microsoft.Office.Core
         }
 
         /// <summary>
-        /// Adds a button or pop-up menu (msoControlButton when Type is Missing) at the end or before a position.
+        /// Adds a button or pop-up menu (msoControlButton when Type is Missing) at the end.
         /// </summary>
         public CommandBarControl Add(object Type, object Id, object Parameter, object Before, object Temporary)
         {
@@ -189,14 +184,7 @@ namespace Microsoft.Office.Core
                 control = new CommandBarButton();
             }
             control.Init(this, Id is int ? (int)Id : 1);
-            if (Before is int && (int)Before >= 1 && (int)Before <= list.Count)
-            {
-                list.Insert((int)Before - 1, control);
-            }
-            else
-            {
-                list.Add(control);
-            }
+            list.Add(control);
             Changed();
             return control;
         }

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Windows.Forms;
 using Microsoft.Office.StandIn;
 
 namespace Microsoft.Office.Interop.Excel
@@ -187,10 +186,7 @@ namespace Microsoft.Office.Interop.Excel
             File.WriteAllBytes(Convert.ToString(Filename), bytes);
         }
 
-        /// <summary>
-        /// Closes the workbook (and its window) without saving.
-        /// </summary>
-        public void Close(params object[] options)
+        internal void Close()
         {
             application.Workbooks.List.Remove(this);
             if (Form != null)
@@ -205,16 +201,11 @@ namespace Microsoft.Office.Interop.Excel
         {
             if (application.Visible && Form == null)
             {
-                Form = StandInWindow.Open(Name, FullName + "\n\n" + bytes.Length + " bytes (the Office stand-in keeps the spreadsheet as it is).", false);
-                Form.FormClosed += delegate
+                Form = StandInWindow.OpenFile(FullName, bytes.Length, delegate { application.Save(this); }, application.Quit, delegate
                 {
                     Form = null;
                     Close();
-                };
-                List<KeyValuePair<string, MethodInvoker>> list = new List<KeyValuePair<string, MethodInvoker>>();
-                list.Add(new KeyValuePair<string, MethodInvoker>("Save", delegate { application.Save(this); }));
-                list.Add(new KeyValuePair<string, MethodInvoker>("Quit", delegate { application.Quit(); }));
-                Form.SetButtons(list);
+                });
             }
         }
     }

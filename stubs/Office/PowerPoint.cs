@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Windows.Forms;
 using Microsoft.Office.Core;
 using Microsoft.Office.StandIn;
 
@@ -193,10 +192,7 @@ namespace Microsoft.Office.Interop.PowerPoint
             File.WriteAllBytes(FileName, bytes);
         }
 
-        /// <summary>
-        /// Closes the presentation (and its window) without saving.
-        /// </summary>
-        public void Close()
+        internal void Close()
         {
             application.Presentations.List.Remove(this);
             if (Form != null)
@@ -211,16 +207,11 @@ namespace Microsoft.Office.Interop.PowerPoint
         {
             if (application.Visible == MsoTriState.msoTrue && Form == null)
             {
-                Form = StandInWindow.Open(Name, FullName + "\n\n" + bytes.Length + " bytes (the Office stand-in keeps the presentation as it is).", false);
-                Form.FormClosed += delegate
+                Form = StandInWindow.OpenFile(FullName, bytes.Length, delegate { application.Save(this); }, application.Quit, delegate
                 {
                     Form = null;
                     Close();
-                };
-                List<KeyValuePair<string, MethodInvoker>> list = new List<KeyValuePair<string, MethodInvoker>>();
-                list.Add(new KeyValuePair<string, MethodInvoker>("Save", delegate { application.Save(this); }));
-                list.Add(new KeyValuePair<string, MethodInvoker>("Quit", delegate { application.Quit(); }));
-                Form.SetButtons(list);
+                });
             }
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft Office: the plain window that the stand-in Word, Excel and PowerPoint show for
-// each open document when their application is visible. All windows live on one UI thread: the calling
+// each open document when their application is visible (mono: lines end with "\n"). All windows live on one UI thread: the calling
 // program's, else one of their own that keeps the process alive until the last window closes.
 using System;
 using System.Collections.Generic;
@@ -128,6 +128,20 @@ namespace Microsoft.Office.StandIn
         }
 
         /// <summary>
+        /// A window for a file kept as it is (spreadsheet, presentation), with Save and Quit.
+        /// </summary>
+        public static StandInWindow OpenFile(string path, int length, MethodInvoker save, MethodInvoker quit, MethodInvoker closed)
+        {
+            StandInWindow window = Open(System.IO.Path.GetFileName(path), path + "\n\n" + length + " bytes, kept as they are.", false);
+            window.FormClosed += delegate { closed(); };
+            List<KeyValuePair<string, MethodInvoker>> list = new List<KeyValuePair<string, MethodInvoker>>();
+            list.Add(new KeyValuePair<string, MethodInvoker>("Save", save));
+            list.Add(new KeyValuePair<string, MethodInvoker>("Quit", quit));
+            window.SetButtons(list);
+            return window;
+        }
+
+        /// <summary>
         /// Runs an action on this window's thread (nothing once the window is closed).
         /// </summary>
         private void OnThread(MethodInvoker action)
@@ -147,26 +161,25 @@ namespace Microsoft.Office.StandIn
         }
 
         /// <summary>
-        /// The text shown, with "\n" line ends.
+        /// The text shown.
         /// </summary>
         public string GetText()
         {
             string text = null;
-            OnThread(delegate { text = textBox.Text.Replace("\r\n", "\n"); });
+            OnThread(delegate { text = textBox.Text; });
             return text;
         }
 
         /// <summary>
-        /// Shows a text given with "\n" line ends, the caret at a position in it.
+        /// Shows a text, the caret at a position in it.
         /// </summary>
         public void SetText(string text, int caret)
         {
             MethodInvoker set = delegate
             {
                 settingText = true;
-                textBox.Text = text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
-                caret = Math.Min(caret, text.Length);
-                textBox.Select(caret + CountNewLines(text, 0, caret) * (Environment.NewLine.Length - 1), 0);
+                textBox.Text = text;
+                textBox.Select(Math.Min(caret, text.Length), 0);
                 settingText = false;
             };
             if (textBox.IsHandleCreated)
@@ -180,39 +193,18 @@ namespace Microsoft.Office.StandIn
         }
 
         /// <summary>
-        /// The caret position and selection length, counted in the "\n" text.
+        /// The caret position and selection length.
         /// </summary>
         public void GetSelection(out int start, out int length)
         {
             int s = 0, l = 0;
             OnThread(delegate
             {
-                int newLine = Environment.NewLine.Length - 1;
-                string text = textBox.Text;
                 s = textBox.SelectionStart;
                 l = textBox.SelectionLength;
-                if (newLine > 0)
-                {
-                    int before = CountNewLines(text, 0, s);
-                    l -= CountNewLines(text, s, s + l) * newLine;
-                    s -= before * newLine;
-                }
             });
             start = s;
             length = l;
-        }
-
-        private static int CountNewLines(string text, int from, int to)
-        {
-            int count = 0;
-            for (int i = from; i < to && i < text.Length; i++)
-            {
-                if (text[i] == '\n')
-                {
-                    count++;
-                }
-            }
-            return count;
         }
 
         /// <summary>

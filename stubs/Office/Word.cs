@@ -9,7 +9,7 @@
 //   In names and values a line break is written \n and a backslash \\.
 // SaveAs writes that file (wdFormatFilteredHTML writes HTML, pictures in a "name_files" folder beside it);
 // PrintOut writes the document's text with field values to the printer folder: the environment variable
-// OFFICE_STUB_PRINTER, else "OfficeStandIn/Printer" under the temp folder. Relative file names are taken
+// OFFICE_STUB_PRINTER, else "OfficeStandIn-Printer" under the temp folder. Relative file names are taken
 // from the current folder.
 // With Visible = true each open document has a window with its text (editable; the caret is the Selection)
 // and the buttons Save, Print, Print..., Quit and those of the "Menu Bar" command bar. Save raises
@@ -104,9 +104,6 @@ namespace Microsoft.Office.Interop.Word
         internal const int PrintControlId = 2521;
 
         private Documents documents;
-        private CommandBars commandBars;
-        private Options options = new Options();
-        private Dialogs dialogs;
         private bool visible;
         private int nextNumber = 1;
         private ApplicationEvents4_QuitEventHandler quit;
@@ -117,8 +114,10 @@ namespace Microsoft.Office.Interop.Word
         public Application()
         {
             documents = new Documents(this);
-            dialogs = new Dialogs(this);
-            commandBars = new CommandBars("Menu Bar", "Standard");
+            Options = new Options();
+            Dialogs = new Dialogs();
+            CommandBars commandBars = new CommandBars("Menu Bar", "Standard");
+            CommandBars = commandBars;
             CommandBarPopup file = (CommandBarPopup)commandBars["Menu Bar"].Controls.Add(MsoControlType.msoControlPopup, 30002, null, null, null);
             file.Caption = "&File";
             file.Controls.Add(MsoControlType.msoControlButton, PrintDialogControlId, null, null, null).Caption = "&Print...";
@@ -152,10 +151,7 @@ namespace Microsoft.Office.Interop.Word
         /// <summary>
         /// Options.
         /// </summary>
-        public Options Options
-        {
-            get { return options; }
-        }
+        public Options Options { get; private set; }
 
         /// <summary>
         /// The open documents.
@@ -192,18 +188,12 @@ namespace Microsoft.Office.Interop.Word
         /// <summary>
         /// Built-in dialogs.
         /// </summary>
-        public Dialogs Dialogs
-        {
-            get { return dialogs; }
-        }
+        public Dialogs Dialogs { get; private set; }
 
         /// <summary>
         /// Command bars ("Menu Bar", "Standard").
         /// </summary>
-        public CommandBars CommandBars
-        {
-            get { return commandBars; }
-        }
+        public CommandBars CommandBars { get; private set; }
 
         /// <summary>
         /// Version string.
@@ -277,21 +267,19 @@ namespace Microsoft.Office.Interop.Word
             }
             if (!cancel)
             {
-                object name = doc.FullName, missing = Type.Missing;
-                doc.SaveAs(ref name, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
-                    ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
+                doc.Write(doc.FullName, null);
             }
         }
 
         internal void Print(Document doc, int controlId)
         {
-            CommandBarButton button = (CommandBarButton)commandBars.FindControl(null, controlId, null, null);
+            CommandBarButton button = (CommandBarButton)CommandBars.FindControl(null, controlId, null, null);
             if (button.Execute())
             {
                 return;
             }
             object timeOut = null;
-            if (controlId == PrintDialogControlId && dialogs[WdWordDialog.wdDialogFilePrint].Show(ref timeOut) == 0)
+            if (controlId == PrintDialogControlId && Dialogs[WdWordDialog.wdDialogFilePrint].Show(ref timeOut) == 0)
             {
                 return;
             }
@@ -302,9 +290,7 @@ namespace Microsoft.Office.Interop.Word
             }
             if (!cancel)
             {
-                object missing = Type.Missing;
-                doc.PrintOut(ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
-                    ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
+                doc.Print();
             }
         }
 
@@ -312,20 +298,6 @@ namespace Microsoft.Office.Interop.Word
         {
             object no = false, missing = Type.Missing;
             Quit(ref no, ref missing, ref missing);
-        }
-
-        /// <summary>
-        /// The printer folder: OFFICE_STUB_PRINTER, else "OfficeStandIn/Printer" under the temp folder; created when missing.
-        /// </summary>
-        internal static string PrinterFolder()
-        {
-            string folder = Environment.GetEnvironmentVariable("OFFICE_STUB_PRINTER");
-            if (string.IsNullOrEmpty(folder))
-            {
-                folder = Path.Combine(Path.Combine(Path.GetTempPath(), "OfficeStandIn"), "Printer");
-            }
-            Directory.CreateDirectory(folder);
-            return folder;
         }
     }
 
@@ -345,19 +317,12 @@ namespace Microsoft.Office.Interop.Word
     /// </summary>
     public class Dialogs
     {
-        private Application application;
-
-        internal Dialogs(Application app)
-        {
-            application = app;
-        }
-
         /// <summary>
         /// The dialog of that kind.
         /// </summary>
         public Dialog this[WdWordDialog index]
         {
-            get { return new Dialog(application); }
+            get { return new Dialog(); }
         }
     }
 
@@ -366,27 +331,19 @@ namespace Microsoft.Office.Interop.Word
     /// </summary>
     public class Dialog
     {
-        private Application application;
-
-        internal Dialog(Application app)
-        {
-            application = app;
-        }
-
         /// <summary>
         /// Shows the dialog; -1 for OK, 0 for Cancel.
         /// </summary>
         public int Show(ref object TimeOut)
         {
-            string name = application.ActiveDocument == null ? string.Empty : application.ActiveDocument.Name;
-            return MessageBox.Show("Print " + name + "?", "Print", MessageBoxButtons.OKCancel) == DialogResult.OK ? -1 : 0;
+            return MessageBox.Show("Print the document?", "Print", MessageBoxButtons.OKCancel) == DialogResult.OK ? -1 : 0;
         }
     }
 
     /// <summary>
     /// The open documents.
     /// </summary>
-    public class Documents : IEnumerable
+    public class Documents
     {
         private Application application;
 
@@ -399,22 +356,6 @@ namespace Microsoft.Office.Interop.Word
         }
 
         /// <summary>
-        /// Number of open documents.
-        /// </summary>
-        public int Count
-        {
-            get { return List.Count; }
-        }
-
-        /// <summary>
-        /// Enumerates the open documents.
-        /// </summary>
-        public IEnumerator GetEnumerator()
-        {
-            return List.ToArray().GetEnumerator();
-        }
-
-        /// <summary>
         /// A new, unsaved document: empty, or a copy of the template file (text, variables and pictures).
         /// </summary>
         public Document Add(ref object Template, ref object NewTemplate, ref object DocumentType, ref object Visible)
@@ -422,7 +363,7 @@ namespace Microsoft.Office.Interop.Word
             Document doc = new Document(application, application.NextName(), null);
             if (Template is string && ((string)Template).Length > 0)
             {
-                doc.Load(FullPath((string)Template));
+                doc.Load(Path.GetFullPath((string)Template));
             }
             return Opened(doc);
         }
@@ -435,15 +376,10 @@ namespace Microsoft.Office.Interop.Word
             ref object WritePasswordTemplate, ref object Format, ref object Encoding, ref object Visible, ref object OpenAndRepair,
             ref object DocumentDirection, ref object NoEncodingDialog, ref object XMLTransform)
         {
-            string path = FullPath((string)FileName);
+            string path = Path.GetFullPath((string)FileName);
             Document doc = new Document(application, Path.GetFileName(path), path);
             doc.Load(path);
             return Opened(doc);
-        }
-
-        internal static string FullPath(string name)
-        {
-            return Path.GetFullPath(name);
         }
 
         private Document Opened(Document doc)
@@ -587,9 +523,25 @@ namespace Microsoft.Office.Interop.Word
             ref object SaveNativePictureFormat, ref object SaveFormsData, ref object SaveAsAOCELetter, ref object Encoding,
             ref object InsertLineBreaks, ref object AllowSubstitutions, ref object LineEnding, ref object AddBiDiMarks)
         {
-            string file = Documents.FullPath(FileName as string ?? FullName);
+            Write(FileName as string ?? FullName, FileFormat);
+        }
+
+        /// <summary>
+        /// Prints: writes the text, with field values, to a new file in the printer folder.
+        /// </summary>
+        public void PrintOut(ref object Background, ref object Append, ref object Range, ref object OutputFileName, ref object From,
+            ref object To, ref object Item, ref object Copies, ref object Pages, ref object PageType, ref object PrintToFile,
+            ref object Collate, ref object ActivePrinterMacGX, ref object ManualDuplexPrint, ref object PrintZoomColumn,
+            ref object PrintZoomRow, ref object PrintZoomPaperWidth, ref object PrintZoomPaperHeight)
+        {
+            Print();
+        }
+
+        internal void Write(string name, object format)
+        {
+            string file = System.IO.Path.GetFullPath(name);
             TakeText();
-            if (FileFormat is WdSaveFormat && (WdSaveFormat)FileFormat == WdSaveFormat.wdFormatFilteredHTML)
+            if (format is WdSaveFormat && (WdSaveFormat)format == WdSaveFormat.wdFormatFilteredHTML)
             {
                 File.WriteAllText(file, ToHtml(file), new UTF8Encoding(false));
                 return;
@@ -604,20 +556,20 @@ namespace Microsoft.Office.Interop.Word
             }
         }
 
-        /// <summary>
-        /// Prints: writes the text, with field values, to a new file in the printer folder.
-        /// </summary>
-        public void PrintOut(ref object Background, ref object Append, ref object Range, ref object OutputFileName, ref object From,
-            ref object To, ref object Item, ref object Copies, ref object Pages, ref object PageType, ref object PrintToFile,
-            ref object Collate, ref object ActivePrinterMacGX, ref object ManualDuplexPrint, ref object PrintZoomColumn,
-            ref object PrintZoomRow, ref object PrintZoomPaperWidth, ref object PrintZoomPaperHeight)
+        internal void Print()
         {
             TakeText();
-            string folder = Application.PrinterFolder();
-            string file = System.IO.Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff ") + System.IO.Path.GetFileNameWithoutExtension(Name) + ".txt");
+            string folder = Environment.GetEnvironmentVariable("OFFICE_STUB_PRINTER");
+            if (string.IsNullOrEmpty(folder))
+            {
+                folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "OfficeStandIn-Printer");
+            }
+            Directory.CreateDirectory(folder);
+            string name = System.IO.Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff ") + System.IO.Path.GetFileNameWithoutExtension(Name));
+            string file = name + ".txt";
             for (int i = 2; File.Exists(file); i++)
             {
-                file = System.IO.Path.Combine(folder, System.IO.Path.GetFileNameWithoutExtension(file) + " " + i + ".txt");
+                file = name + " " + i + ".txt";
             }
             File.WriteAllText(file, ResultText(), new UTF8Encoding(false));
         }
@@ -801,7 +753,7 @@ namespace Microsoft.Office.Interop.Word
                     }
                     Form = null;
                     CloseDocument();
-                    if (application.Documents.Count == 0)
+                    if (application.Documents.List.Count == 0)
                     {
                         application.QuitFromWindow();
                     }

@@ -120,14 +120,6 @@ namespace Microsoft.Office.Interop.Word
         }
 
         /// <summary>
-        /// Number of fields.
-        /// </summary>
-        public int Count
-        {
-            get { return _Document.FieldPattern.Matches(document.Body).Count; }
-        }
-
-        /// <summary>
         /// Enumerates the fields.
         /// </summary>
         public IEnumerator GetEnumerator()
@@ -203,14 +195,6 @@ namespace Microsoft.Office.Interop.Word
         internal Variables(_Document doc)
         {
             document = doc;
-        }
-
-        /// <summary>
-        /// Number of variables.
-        /// </summary>
-        public int Count
-        {
-            get { return document.VariableValues.Count; }
         }
 
         /// <summary>
@@ -299,29 +283,16 @@ namespace Microsoft.Office.Interop.Word
         }
 
         /// <summary>
-        /// Number of pictures.
-        /// </summary>
-        public int Count
-        {
-            get { return List().Count; }
-        }
-
-        /// <summary>
         /// Enumerates the pictures.
         /// </summary>
         public IEnumerator GetEnumerator()
-        {
-            return List().GetEnumerator();
-        }
-
-        private List<InlineShape> List()
         {
             List<InlineShape> list = new List<InlineShape>();
             foreach (Match m in _Document.PicturePattern.Matches(range.Text))
             {
                 list.Add(document.Picture(m.Groups[1].Value));
             }
-            return list;
+            return list.GetEnumerator();
         }
 
         /// <summary>

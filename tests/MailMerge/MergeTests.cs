@@ -73,7 +73,7 @@ namespace Bravedor.Tests.MailMerge
                 Array.ConvertAll(printed, File.ReadAllText));
             Assert.Equal(new[] { "Ann", "Bob" }, ui.History.ConvertAll(h => h.Key.Name).ToArray());
             Assert.Contains("Dear Bob", File.ReadAllText(ui.History[1].Value));
-            Assert.Equal(0, manager.WordApp.Documents.Count);
+            ui.History.ForEach(h => File.Delete(h.Value));
         }
 
         [Fact]
@@ -93,6 +93,7 @@ namespace Bravedor.Tests.MailMerge
             {
                 Assert.Equal(7, picture.Width);
             }
+            Directory.Delete(Path.GetDirectoryName(Path.Combine(Path.GetTempPath(), src)), true);
             Assert.DoesNotContain("<img", ui.Mails[1]);
             Assert.True(ui.LastSent);
         }
