@@ -258,6 +258,14 @@ namespace Bravedor.Tests.Outlook
     }
 
     /// <summary>
+    /// The provider tests share the registry and the window system, so they run on their own.
+    /// </summary>
+    [CollectionDefinition("Web provider", DisableParallelization = true)]
+    public class WebProviderCollection
+    {
+    }
+
+    /// <summary>
     /// The registry the provider starts from (written by stubs/registry/registry.cs) and the stand-in
     /// server it talks to (BRAVEDOR_TEST_SERVER_URL, started by tests/run).
     /// </summary>
