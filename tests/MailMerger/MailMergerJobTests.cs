@@ -1,0 +1,257 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using BRAVEDORMailMerger;
+using Xunit;
+
+namespace Bravedor.Tests.MailMerger
+{
+    /// <summary>
+    /// The mail merger's jobs, each from its AMM file as the program runs it, on the Office stand-in, the stand-in
+    /// server and an SMTP server (M6, a new document, needs Word created from its CLSID: not under mono).
+    /// </summary>
+    [Collection("Web provider")]
+    public class MailMergerJobTests : IDisposable
+    {
+        private readonly MergerRun run = new MergerRun();
+        private readonly string letter;
+
+        public MailMergerJobTests()
+        {
+            letter = "<Template>" + Path.Combine(run.Folder, "letter.doc") + "</Template>";
+        }
+
+        public void Dispose()
+        {
+            run.Dispose();
+        }
+
+        [Fact]
+        public void M1_MissingFileShowsItsMessageAndEnds()
+        {
+            run.Run(Path.Combine(run.Folder, "none.amm"));
+
+            Assert.Equal(new[] { Strings.MissingFile }, run.Messages);
+        }
+
+        [Fact]
+        public void M2_SaveMergeLeavesTheMergedDocumentOpenWithTheSaveHook()
+        {
+            string amm = run.Amm("Save", letter, false);
+            string text = null;
+            run.Run(amm,
+                () => (text = Text("Document1.doc")) != null,
+                () => { MergerRun.Window("Document1.doc").AppendText(" PS"); return MergerRun.Click("Save"); },
+                () => Answer(DialogResult.Cancel, null),
+                () => MergerRun.Click("Quit"));
+
+            Assert.False(File.Exists(amm));
+            Assert.Contains("Dear Anna Adams from Alice Miller", text);
+            Assert.Contains("Dear Ben Hughes from Alice Miller", text);
+            Assert.Contains("Dear Chloe Owens from Alice Miller", text);
+            Assert.Empty(run.Messages);
+        }
+
+        [Fact]
+        public void M3_EmailMergeSendsOneMailPerAddressAndRecordsHistory()
+        {
+            using (SmtpSink smtp = new SmtpSink())
+            {
+                run.Run(run.Amm("Email", letter + "<Email><Subject>Offer</Subject><Account><EmailAddress>alice.miller@bravedor.example</EmailAddress>" +
+                    "<RealName>Alice Miller</RealName><SMTPServer>127.0.0.1</SMTPServer><Port>" + smtp.Port + "</Port></Account></Email>", true));
+
+                Assert.Equal(2, smtp.Mails.Count);
+                Assert.Contains("anna.adams@northwind.example", smtp.Mails[0]);
+                Assert.Contains("Dear Anna Adams from Alice Miller", smtp.Mails[0].Replace("=\n", string.Empty));
+                Assert.Contains("Dear Ben Hughes", smtp.Mails[1].Replace("=\n", string.Empty));
+            }
+            Assert.Equal(new[] { Strings.HadInvalidContacts }, run.Messages);
+            Assert.Equal(new[] { MergerRun.Anna, MergerRun.Ben }, Contacts(run.Histories(), "Email"));
+        }
+
+        [Fact]
+        public void M4_PrinterMergePrintsEachContactAndRecordsHistory()
+        {
+            run.Run(run.Amm("Printer", letter, true));
+
+            string[] printed = Directory.GetFiles(Path.Combine(run.Folder, "printer")).Select(File.ReadAllText).ToArray();
+            Assert.Equal(3, printed.Length);
+            Assert.Contains(printed, p => p.StartsWith("Dear Ben Hughes from Alice Miller"));
+            Assert.Equal(3, Contacts(run.Histories(), "Letter").Length);
+        }
+
+        [Fact]
+        public void M5_QuoteMergeAddsTheQuoteAndTellsTheAddInItsRegarding()
+        {
+            string quote = Path.Combine(run.Folder, "quote.doc");
+            File.WriteAllText(quote, "Quote { DOCVARIABLE BRAVEDOR:QuoteNumber }\n{ DOCVARIABLE BRAVEDOR:QuoteProducts }\n" +
+                "[DOCUMENT VARIABLES]\nBRAVEDOR:QuoteNumber=\nBRAVEDOR:QuoteProducts=\n");
+            string text = null, regarding = null;
+            bool attachment = true;
+            run.Run(run.Amm("Save", letter + "<Quote>" + quote + "</Quote><QuoteNumber>Q-77</QuoteNumber><Products>" +
+                    "<Product Name=\"Beans\" ItemNumber=\"CB-1\" Quantity=\"10\" AdjustedPrice=\"18.90\" Total=\"189.00\" /></Products>", false),
+                () => (text = Text("Document1.doc")) != null,
+                () => { regarding = MergerRun.Remote().GetQuoteRegarding(); attachment = MergerRun.Remote().IsAttachment(); return true; },
+                () => MergerRun.Click("Quit"));
+
+            Assert.Contains("Dear Anna Adams from Alice Miller", text);
+            Assert.Contains("Quote Q-77\n10\tCB-1\tBeans\t18.90\t189.00", text.Replace("\r\n", "\n"));
+            Assert.Equal(string.Format(Strings.QuoteReqardingText, "Q-77"), regarding);
+            Assert.False(attachment);
+        }
+
+        [Fact]
+        public void M7_EditedTemplateIsUploadedUnderTheNameAsked()
+        {
+            string name = "Letter " + Guid.NewGuid().ToString("N");
+            run.Run(run.Amm("EditTemplate", letter + "<SaveFilename>/Templates/letter.doc</SaveFilename>", false),
+                () => Edit("letter.doc") && MergerRun.Click("Save"),
+                () => Answer(DialogResult.Yes, name),
+                () => MergerRun.Uploaded(name + ".doc") != null,
+                () => MergerRun.Click("Quit"));
+
+            Assert.Contains("from { DOCVARIABLE [ACTFIELD]MY:TBL_CONTACT.FULLNAME } edited", MergerRun.Uploaded(name + ".doc"));
+        }
+
+        [Fact]
+        public void M8_SavedSpreadsheetAttachmentIsUploadedWithoutAskingAndTheProgramEndsWithExcel()
+        {
+            string content = "Budget " + Guid.NewGuid();
+            string file = Path.Combine(run.Folder, "budget.xlsx");
+            File.WriteAllText(file, content);
+            bool attachment = false;
+            run.Run(run.Amm("Attachment", "<SaveFilename>/Attachments/budget.xlsx</SaveFilename><Attachments><Attachment>" + file +
+                    "</Attachment></Attachments>", false),
+                () => { attachment = MergerRun.Remote().IsAttachment(); return MergerRun.Click("Save"); },
+                () => MergerRun.Uploaded("budget") == content,
+                () => MergerRun.Click("Quit"));
+
+            Assert.True(attachment);
+            Assert.Null(MergerRun.Open<AskSave>());
+        }
+
+        [Fact]
+        public void M9_FieldListInsertsTheChosenFieldAtTheCaret()
+        {
+            string text = null, value = null;
+            run.Run(run.Amm("EditTemplate", letter, false),
+                () => MergerRun.Window("letter.doc") != null && MergerRun.Click("AMM Field List"),
+                () =>
+                {
+                    FieldsDialog dialog = MergerRun.Open<FieldsDialog>();
+                    if (dialog == null)
+                    {
+                        return false;
+                    }
+                    MergerRun.All(dialog).OfType<ListBox>().First().SelectedIndex = 0;
+                    MergerRun.All(dialog).OfType<RadioButton>().First(r => r.Text == "Label").Checked = true;
+                    return MergerRun.Click("&Insert");
+                },
+                () =>
+                {
+                    text = Text("letter.doc");
+                    Microsoft.Office.Interop.Word.Variable variable = run.App.wordApp.ActiveDocument.Variables["[ACTFIELD]L:TBL_CONTACT.CITY"];
+                    value = variable == null ? null : variable.Value;
+                    return variable != null;
+                },
+                () => { MergerRun.Open<FieldsDialog>().Close(); return MergerRun.Click("Quit"); });
+
+            Assert.Contains("{ DOCVARIABLE [ACTFIELD]L:TBL_CONTACT.CITY }", text);
+            Assert.Equal("<L:City>", value);
+        }
+
+        [Fact]
+        public void M10_PrintButtonPrintsTheMergedDocument()
+        {
+            string printer = Path.Combine(run.Folder, "printer");
+            run.Run(run.Amm("Save", letter, false),
+                () => MergerRun.Window("Document1.doc") != null && MergerRun.Click("Print"),
+                () => Directory.Exists(printer) && Directory.GetFiles(printer).Length == 1,
+                () => MergerRun.Click("Quit"));
+
+            string printed = File.ReadAllText(Directory.GetFiles(printer)[0]);
+            Assert.Contains("Dear Anna Adams", printed);
+            Assert.Contains("Dear Chloe Owens", printed);
+        }
+
+        [Fact]
+        public void M11_AddInRecordsTheMergedDocumentsHistoryThroughTheChannel()
+        {
+            string copy = Path.Combine(run.Folder, "sent.doc");
+            File.WriteAllText(copy, "sent copy");
+            bool test = false;
+            run.Run(run.Amm("Save", letter, true),
+                () => MergerRun.Window("Document1.doc") != null,
+                () =>
+                {
+                    test = MergerRun.Remote().Test();
+                    string docId = run.App.wordApp.ActiveDocument.Variables["BRAVEDOR:DocumentId"].Value;
+                    MergerRun.Remote().CreateContactHistory(docId, run.Regarding, true, copy, "Letter");
+                    return true;
+                },
+                () => run.Histories().Count == 1,
+                () => MergerRun.Click("Quit"));
+
+            Assert.True(test);
+            XmlDocument history = run.Histories()[0];
+            Assert.Equal(3, history.SelectNodes("/history/contact").Count);
+            Assert.EndsWith("sent.doc", history.SelectSingleNode("/history/attachment").InnerText);
+        }
+
+        [Fact]
+        public void M12_StartSignsInForABearerToken()
+        {
+            new MailMergeApp(Path.Combine(run.Folder, "none.amm")).Dispose();
+
+            string token = (string)MailMergeApp.apiClient.Configuration.BearerToken;
+            Assert.False(string.IsNullOrEmpty(token));
+            Assert.NotEqual("BEARER_TOKEN_PLACEHOLDER", token);
+        }
+
+        /// <summary>
+        /// The text shown in a document's window, or null while there is none.
+        /// </summary>
+        private static string Text(string document)
+        {
+            TextBox box = MergerRun.Window(document);
+            return box == null ? null : box.Text;
+        }
+
+        private static bool Edit(string document)
+        {
+            TextBox box = MergerRun.Window(document);
+            if (box != null)
+            {
+                box.AppendText(" edited");
+            }
+            return box != null;
+        }
+
+        /// <summary>
+        /// Answers the AskSave dialog, with a name when one is given.
+        /// </summary>
+        private static bool Answer(DialogResult result, string name)
+        {
+            AskSave ask = MergerRun.Open<AskSave>();
+            if (ask == null)
+            {
+                return false;
+            }
+            if (name != null)
+            {
+                MergerRun.All(ask).OfType<TextBox>().First().Text = name;
+            }
+            ask.DialogResult = result;
+            return true;
+        }
+
+        private static string[] Contacts(System.Collections.Generic.List<XmlDocument> histories, string type)
+        {
+            Assert.All(histories, h => Assert.Equal(type, h.SelectSingleNode("/history/type").InnerText));
+            Assert.All(histories, h => Assert.NotNull(h.SelectSingleNode("/history/attachment")));
+            return histories.Select(h => h.SelectSingleNode("/history/contact/@id").Value).OrderBy(id => id).ToArray();
+        }
+    }
+}
