@@ -9,9 +9,18 @@ using WORD = Microsoft.Office.Interop.Word;
 namespace Bravedor.Tests.MailMerge
 {
     /// <summary>
+    /// Runs alone: a Save merge shows Word's windows, which take the UI thread of any form open in the process.
+    /// </summary>
+    [CollectionDefinition("Word windows", DisableParallelization = true)]
+    public class WordWindowsCollection
+    {
+    }
+
+    /// <summary>
     /// Merges through MSWordMailMergeManager on the Word stand-in, with the template fields that the
     /// mail merger's field dialog inserts (contact, L: label, MY: own record, picture).
     /// </summary>
+    [Collection("Word windows")]
     public class MergeTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "merge-" + Guid.NewGuid().ToString("N"));
