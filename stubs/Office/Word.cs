@@ -504,7 +504,7 @@ namespace Microsoft.Office.Interop.Word
         /// </summary>
         public Range Content
         {
-            get { return new Range(this, 0, Body.Length); }
+            get { return new Range(this, 0, int.MaxValue); }
         }
 
         /// <summary>
@@ -867,8 +867,7 @@ namespace Microsoft.Office.Interop.Word
         {
             get
             {
-                document.TakeText();
-                int start = document.Body.Length, length = 0;
+                int start = int.MaxValue, length = 0;
                 if (document.Form != null)
                 {
                     document.Form.GetSelection(out start, out length);

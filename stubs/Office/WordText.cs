@@ -19,6 +19,7 @@ namespace Microsoft.Office.Interop.Word
         internal Range(_Document doc, int start, int end)
         {
             document = doc;
+            doc.TakeText();
             Start = Math.Max(0, Math.Min(start, doc.Body.Length));
             End = Math.Max(Start, Math.Min(end, doc.Body.Length));
         }
@@ -125,6 +126,7 @@ namespace Microsoft.Office.Interop.Word
         public IEnumerator GetEnumerator()
         {
             List<Field> list = new List<Field>();
+            document.TakeText();
             foreach (Match m in _Document.FieldPattern.Matches(document.Body))
             {
                 list.Add(new Field(new Range(document, m.Index + 1, m.Index + m.Length - 1)));
