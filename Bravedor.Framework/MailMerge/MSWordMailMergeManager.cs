@@ -14,7 +14,8 @@ namespace Bravedor.Framework.MailMerge
     ///   or one printed document a contact (Printer). A quote merge adds the quote to each contact's part.
     /// The template's merge fields are DOCVARIABLE fields on document variables named "[ACTFIELD]" + field
     ///   ("L:" + field for its label, "MY:" + field for the user's own record); its pictures whose alternative
-    ///   text is "[ACTPICTUREFIELD]" + field are replaced by that field's image.
+    ///   text is "[ACTPICTUREFIELD]" + field are replaced by that field's image. A quote template's fields
+    ///   "BRAVEDOR:QuoteNumber" and "BRAVEDOR:QuoteProducts" (a line a product) receive the quote.
     /// </summary>
     public class MSWordMailMergeManager
     {
@@ -203,8 +204,9 @@ namespace Bravedor.Framework.MailMerge
                     products.AppendFormat("{0}\t{1}\t{2}\t{3}\t{4}\n", product.Quantity, product.ItemNumber, product.Name,
                         product.AdjustedPrice.ToString(ui.CurrencyNumberFormat), product.Total.ToString(ui.CurrencyNumberFormat));
                 }
-                SetQuoteVariable(doc, DOCVARIABLE_QuoteNumber, quote.QuoteNumber);
-                SetQuoteVariable(doc, DOCVARIABLE_QuoteProducts, products.ToString().TrimEnd('\n'));
+                object number = quote.QuoteNumber, list = products.ToString().TrimEnd('\n');
+                doc.Variables.Add(DOCVARIABLE_QuoteNumber, ref number);
+                doc.Variables.Add(DOCVARIABLE_QuoteProducts, ref list);
             }
             doc.Fields.Update();
             doc.Fields.Unlink();
@@ -245,23 +247,6 @@ namespace Bravedor.Framework.MailMerge
             WORD.InlineShape picture = doc.InlineShapes.AddPicture(file, ref linkToFile, ref saveWithDoc, ref range);
             picture.AlternativeText = shape.AlternativeText;
             File.Delete(file);
-        }
-
-        /// <summary>
-        /// Gives a quote variable its value; without a field for it in the document, adds the value at the end.
-        /// </summary>
-        private void SetQuoteVariable(WORD.Document doc, string name, string value)
-        {
-            object text = value;
-            doc.Variables.Add(name, ref text);
-            foreach (WORD.Field field in doc.Fields)
-            {
-                if (field.Code.Text.Trim().EndsWith(" " + name, StringComparison.OrdinalIgnoreCase))
-                {
-                    return;
-                }
-            }
-            doc.Content.InsertAfter("\n" + value);
         }
 
         /// <summary>

@@ -111,7 +111,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// The DOCVARIABLE fields of a document.
     /// </summary>
-    public class Fields : IEnumerable
+    public class Fields
     {
         private _Document document;
 
@@ -121,27 +121,13 @@ namespace Microsoft.Office.Interop.Word
         }
 
         /// <summary>
-        /// Enumerates the fields.
-        /// </summary>
-        public IEnumerator GetEnumerator()
-        {
-            List<Field> list = new List<Field>();
-            document.TakeText();
-            foreach (Match m in _Document.FieldPattern.Matches(document.Body))
-            {
-                list.Add(new Field(new Range(document, m.Index + 1, m.Index + m.Length - 1)));
-            }
-            return list.GetEnumerator();
-        }
-
-        /// <summary>
         /// Inserts a field in place of the range; Text is the variable's name (only DOCVARIABLE fields are kept).
         /// </summary>
         public Field Add(Range Range, ref object Type, ref object Text, ref object PreserveFormatting)
         {
             string code = " DOCVARIABLE " + Convert.ToString(Text).Trim() + " ";
             Range.Text = "{" + code + "}";
-            return new Field(new Range(document, Range.Start + 1, Range.End - 1));
+            return new Field();
         }
 
         /// <summary>
@@ -168,16 +154,6 @@ namespace Microsoft.Office.Interop.Word
     /// </summary>
     public class Field
     {
-        internal Field(Range code)
-        {
-            Code = code;
-        }
-
-        /// <summary>
-        /// The field code, " DOCVARIABLE name ".
-        /// </summary>
-        public Range Code { get; private set; }
-
         /// <summary>
         /// Updates the field (it always shows its variable's current value).
         /// </summary>

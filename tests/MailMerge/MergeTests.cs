@@ -111,7 +111,7 @@ namespace Bravedor.Tests.MailMerge
         public void QuoteMergeWritesQuoteNumberAndProductsIntoTheQuoteTemplate()
         {
             string quoteTemplate = Path.Combine(folder, "Quote.adt");
-            File.WriteAllText(quoteTemplate, "Quote { DOCVARIABLE BRAVEDOR:QuoteNumber } for { DOCVARIABLE [ACTFIELD]First }\n" +
+            File.WriteAllText(quoteTemplate, "Quote { DOCVARIABLE BRAVEDOR:QuoteNumber } for { DOCVARIABLE [ACTFIELD]First }\n{ DOCVARIABLE BRAVEDOR:QuoteProducts }\n" +
                 "[DOCUMENT VARIABLES]\n[ACTFIELD]First=x\n");
             TestInfo info = new TestQuoteInfo(quoteTemplate, "Ann");
             MSWordMailMergeManager manager = new MSWordMailMergeManager(new TestDataSource(info), new TestUI());
