@@ -1,6 +1,7 @@
 // Stand-in for Microsoft Office: the plain window that the stand-in Word, Excel and PowerPoint show for
-// each open document when their application is visible (mono: lines end with "\n"). All windows live on one UI thread: the calling
-// program's, else one of their own that keeps the process alive until the last window closes.
+// each open document when their application is visible (its text with mono's "\n" line ends). All windows
+// live on one UI thread: the calling program's, else one of their own that keeps the process alive until
+// the last window closes.
 using System;
 using System.Collections.Generic;
 using System.Threading;

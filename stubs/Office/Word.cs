@@ -5,7 +5,7 @@
 //   body text, in which a DOCVARIABLE field is written  { DOCVARIABLE name }  (it shows the value of the
 //   document variable "name"), a picture is written  { PICTURE id }  and a page break is a form feed;
 //   then, when the document has variables, a line  [DOCUMENT VARIABLES]  followed by one line name=value each;
-//   then, when it has pictures, a line  [PICTURES]  followed by one line id=alternative text|base64 PNG each.
+//   then, when it has pictures, a line  [PICTURES]  followed by one line id=alternative text|base64 image each.
 //   In names and values a line break is written \n and a backslash \\.
 // SaveAs writes that file (wdFormatFilteredHTML writes HTML, pictures in a "name_files" folder beside it);
 // PrintOut writes the document's text with field values to the printer folder: the environment variable
