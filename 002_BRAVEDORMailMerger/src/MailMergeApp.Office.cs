@@ -97,11 +97,7 @@ namespace BRAVEDORMailMerger
                 officeTimer.Tick += new EventHandler(officeTimer_Tick);
                 officeTimer.Start();
             }
-            catch (Exception ex)
-            {
-                MessageBox.Show(ex.Message, Strings.BRAVEDOR_Title);
-                Close();
-            }
+            catch (Exception) { }
         }
 
         /// <summary>

@@ -111,6 +111,7 @@ namespace Bravedor.Tests.MailMerger
                 catch (Exception x)
                 {
                     failure = x;
+                    RemoteBravedorMailMergerObjectFactory.Shutdown();
                     Application.ExitThread();
                 }
             };
@@ -195,7 +196,8 @@ namespace Bravedor.Tests.MailMerger
             {
                 XmlDocument doc = new XmlDocument();
                 doc.Load(file);
-                if (doc.SelectSingleNode("/history/regarding").InnerText == Regarding)
+                XmlNode regarding = doc.SelectSingleNode("/history/regarding");
+                if (regarding != null && regarding.InnerText == Regarding)
                 {
                     list.Add(doc);
                 }
