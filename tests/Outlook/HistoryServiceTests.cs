@@ -229,10 +229,21 @@ namespace Bravedor.Tests.Outlook
         /// <summary>
         /// Runs step on the topmost open form every 200 ms until it returns true. When it fails or
         /// has not finished within 30 s, the failure is kept and the open forms are closed, so the
-        /// call that showed them returns.
+        /// call that showed them returns. The function returned gives the failure and ends the run.
         /// </summary>
         internal static Func<Exception> Drive(Func<Form, bool> step)
         {
+            // Mono's WinForms synchronization context posts the service's answers through one control,
+            // made by the first thread that used it (maybe another test's window thread, now ended):
+            // for this run it is one of this thread.
+            FieldInfo invoker = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
+            object previous = invoker == null ? null : invoker.GetValue(null);
+            Control control = new Control();
+            control.CreateControl();
+            if (invoker != null)
+            {
+                invoker.SetValue(null, control);
+            }
             Exception failure = null;
             DateTime end = DateTime.Now.AddSeconds(30);
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
@@ -269,7 +280,15 @@ namespace Bravedor.Tests.Outlook
                 }
             };
             timer.Start();
-            return () => failure;
+            return () =>
+            {
+                timer.Dispose();
+                if (invoker != null)
+                {
+                    invoker.SetValue(null, previous);
+                }
+                return failure;
+            };
         }
     }
 }
