@@ -43,8 +43,6 @@ using (RegistryKey addressBooks = Registry.CurrentUser.CreateSubKey(@"Software\B
             book.SetValue("Url", url);
             book.SetValue("virtualName", "APFWOutlookSrvc");
             book.SetValue("WebAPIURL", url);
-            book.SetValue("InstallPath", installPath);
-            book.SetValue("Debug", "False");
         }
     }
 }
@@ -53,6 +51,8 @@ using (RegistryKey history = Registry.CurrentUser.CreateSubKey(@"Software\BRAVED
 {
     history.SetValue("DefaultRecordHistoryType", "RecordToRecipients");
     history.SetValue("HistoryFormatOption", "SubjectAndMessage");
+    history.SetValue("InstallPath", installPath);
+    history.SetValue("Debug", "False");
 }
 
 using (RegistryKey install = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\BRAVEDOR\Install"))
