@@ -80,11 +80,16 @@ namespace Microsoft.Office.StandIn
                     ManualResetEvent ready = new ManualResetEvent(false);
                     uiThread = new Thread(delegate()
                     {
-                        marshal = new Control();
-                        marshal.CreateControl();
-                        IntPtr handle = marshal.Handle;
-                        ready.Set();
-                        Application.Run();
+                        // A hidden main form: mono posts ExitThread's quit to it, without one to the first UI thread.
+                        Form hidden = new Form();
+                        hidden.ShowInTaskbar = false;
+                        hidden.Shown += delegate
+                        {
+                            hidden.Hide();
+                            ready.Set();
+                        };
+                        marshal = hidden;
+                        Application.Run(hidden);
                     });
                     uiThread.SetApartmentState(ApartmentState.STA);
                     uiThread.Name = "Office stand-in windows";

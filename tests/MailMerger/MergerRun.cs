@@ -82,6 +82,11 @@ namespace Bravedor.Tests.MailMerger
         /// </summary>
         internal void Run(string amm, params Func<bool>[] steps)
         {
+            // Mono's WinForms synchronization context posts (the history service's answers among them) through one
+            // control, made by the first thread that used it and maybe ended since: for this run, one of this thread.
+            Control poster = new Control();
+            poster.CreateControl();
+            typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, poster);
             App = new MailMergeApp(amm);
             int next = 0;
             Exception failure = null;
