@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using BRAVEDORMailMerger;
@@ -52,6 +53,32 @@ namespace Bravedor.Tests.MailMerger
             Assert.Contains("Dear Ben Hughes from Alice Miller", text);
             Assert.Contains("Dear Chloe Owens from Alice Miller", text);
             Assert.Empty(run.Messages);
+        }
+
+        [Fact]
+        public void M2_CancelStopsTheMergeAndLeavesWhatWasMergedOpen()
+        {
+            string amm = run.Amm("Save", letter, false);
+            File.WriteAllText(amm, File.ReadAllText(amm).Replace("</Contacts>", string.Concat(Enumerable.Range(1, 2000)
+                .Select(i => MergerRun.Contact(Guid.NewGuid().ToString(), "Extra " + i, ""))) + "</Contacts>"));
+            // The merge's progress floods the message queue and holds the steps' timer back: the person's click on
+            // Cancel comes from a thread of its own once the first contact is merged.
+            new Thread(() =>
+            {
+                while (run.App == null || MergerRun.All(run.App).OfType<ProgressBar>().First().Value == 0)
+                {
+                    Thread.Sleep(5);
+                }
+                Button cancel = MergerRun.All(run.App).OfType<Button>().First(b => b.Text == "Cancel");
+                cancel.BeginInvoke(new MethodInvoker(cancel.PerformClick));
+            }) { IsBackground = true }.Start();
+            string text = null;
+            run.Run(amm,
+                () => (text = Text("Document1.doc")) != null,
+                () => MergerRun.Click("Quit"));
+
+            Assert.Contains("Dear Anna Adams from Alice Miller", text);
+            Assert.DoesNotContain("Dear Extra 2000 ", text);
         }
 
         [Fact]

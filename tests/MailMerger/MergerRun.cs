@@ -71,7 +71,7 @@ namespace Bravedor.Tests.MailMerger
             return path;
         }
 
-        private static string Contact(string id, string name, string email)
+        internal static string Contact(string id, string name, string email)
         {
             return "<Contact Id=\"" + id + "\"><Field Name=\"TBL_CONTACT.FULLNAME\">" + name + "</Field><Field Name=\"TBL_CONTACT.EMAIL\">" +
                 email + "</Field></Contact>";
