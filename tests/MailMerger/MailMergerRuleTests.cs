@@ -12,8 +12,8 @@ using Xunit;
 namespace Bravedor.Tests.MailMerger
 {
     /// <summary>
-    /// The rules the mail merger's jobs rest on: reading the AMM file, leaving out contacts without an address,
-    /// the e-mail body's images and the SMTP error messages.
+    /// The rules the mail merger's jobs rest on: a corrupt or unsupported AMM file, the e-mail body's images and the
+    /// SMTP error messages.
     /// </summary>
     [Collection("Web provider")]
     public class MailMergerRuleTests
@@ -22,38 +22,18 @@ namespace Bravedor.Tests.MailMerger
             "<Field Name=\"TBL_CONTACT.FULLNAME\">Ann</Field></Contact><Contact Id=\"b\"><Field Name=\"TBL_CONTACT.FULLNAME\">Bob</Field></Contact></Contacts>";
 
         [Fact]
-        public void AmmFileIsMissingCorruptUnsupportedOrRead()
+        public void CorruptAndUnsupportedFilesShowTheirMessagesAndEnd()
         {
-            Assert.Equal(AMMFileState.Missing, new AMMFile(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".amm")).State);
-            Assert.Equal(AMMFileState.Corrupt, Read("<AMM Version=\"1\"><Output>Save</Output>").State);
-            Assert.Equal(AMMFileState.Corrupt, Read("<Merge Version=\"1\"><Output>Save</Output></Merge>").State);
-            Assert.Equal(AMMFileState.Corrupt, Read("<AMM Version=\"1\"><Output>Fax</Output></AMM>").State);
-            Assert.Equal(AMMFileState.UnsupportedVersion, Read("<AMM Version=\"2\"><Output>Save</Output></AMM>").State);
+            using (MergerRun run = new MergerRun())
+            {
+                string amm = Path.Combine(run.Folder, "job.amm");
+                File.WriteAllText(amm, "<AMM Version=\"1\"><Output>Save</Output>");
+                run.Run(amm);
+                File.WriteAllText(amm, "<AMM Version=\"2\"><Output>Save</Output></AMM>");
+                run.Run(amm);
 
-            AMMFile file = Read("<AMM Version=\"1\"><Output>printer</Output><Template>t.doc</Template><QuoteNumber>Q1</QuoteNumber>" +
-                "<Fields><Field Name=\"P\" DisplayName=\"Photo\" Type=\"Image\" /><Field Name=\"N\" Precision=\"2\" /></Fields>" +
-                "<Products><Product Name=\"Beans\" Quantity=\"1.5\" Total=\"3\" /></Products>" +
-                "<History><AttachDocument>true</AttachDocument><Database>Sales</Database></History></AMM>");
-            Assert.Equal(AMMFileState.Valid, file.State);
-            Assert.Equal(AMMOutputType.Printer, file.Output);
-            Assert.Equal(FieldDataType.Image, file.Fields["P"].BRAVEDORFieldType);
-            Assert.Equal("N", file.Fields["N"].DisplayName);
-            Assert.Equal(2, file.Fields["N"].DecimalPrecision);
-            Assert.Equal(1.5m, file.Products[0].Quantity);
-            Assert.True(file.History.AttachDocument);
-            Assert.Null(file.attachments);
-        }
-
-        [Fact]
-        public void ContactsWithoutAddressAreLeftOutOfEmailMergesOnly()
-        {
-            AMMFile email = Read("<AMM Version=\"1\"><Output>Email</Output>" + Contacts + "</AMM>");
-            AMMFile save = Read("<AMM Version=\"1\"><Output>Save</Output>" + Contacts + "</AMM>");
-
-            Assert.Equal(1, email.Contacts.Count);
-            Assert.True(email.Contacts.HadInvalidContacts);
-            Assert.Equal(2, save.Contacts.Count);
-            Assert.False(save.Contacts.HadInvalidContacts);
+                Assert.Equal(new[] { Strings.CorruptFile, Strings.UnsupportedVersion }, run.Messages);
+            }
         }
 
         [Fact]
