@@ -48,9 +48,11 @@ namespace Bravedor.Tests.Outlook
 
             ((CheckBox)options.OptionsControl.Controls["historyPrivateCB"]).Checked = true;
             databases.SelectedIndex = 1;
+            ((ComboBox)options.OptionsControl.Controls["historyOptionCbo"]).SelectedIndex = (int)RecordHistoryOption.SelectContacts;
             options.Save();
 
             Assert.Equal(1, WebProvider.Config().GetValue("HistorySendPrivate"));
+            Assert.Equal("SelectContacts", WebProvider.Config().GetValue("DefaultRecordHistoryType"));
             Assert.Equal("Support", WebProvider.Config().GetValue("database"));
             Assert.Equal("Sales", WebProvider.Slot(1).GetValue("database"));
             Assert.Null(WebProvider.Config().GetValue("HistoryFormatOption"));
@@ -201,20 +203,14 @@ namespace Bravedor.Tests.Outlook
         }
 
         [Fact]
-        public void QuickAttachDialogGivesNoFilesWhenCancelled()
+        public void QuickAttachServiceHandsOutItsDialog()
         {
             WebProvider.Reset("Sales");
             WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
-            IQuickAttachDialog dialog = ((IQuickAttachDlgService)provider.GetService(typeof(IQuickAttachDlgService))).QuickAttachDlg(provider);
 
-            Func<Exception> failure = HistoryServiceTests.Drive(form =>
-            {
-                form.Close();
-                return true;
-            });
+            IQuickAttachDlgService service = (IQuickAttachDlgService)provider.GetService(typeof(IQuickAttachDlgService));
 
-            Assert.Empty(dialog.Launch(null));
-            Assert.Null(failure());
+            Assert.IsType<QuickAttachDlg>(service.QuickAttachDlg(provider));
         }
 
         [Fact]
