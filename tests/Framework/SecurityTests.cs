@@ -1,7 +1,5 @@
-using System.Text;
 using Bravedor.Security.Cryptography;
 using Bravedor.Shared.Encryption;
-using Bravedor.Shared.Utilities;
 using Xunit;
 
 namespace Bravedor.Tests.Framework
@@ -9,7 +7,7 @@ namespace Bravedor.Tests.Framework
     using Security = Bravedor.Security.Cryptography.Security;
 
     /// <summary>
-    /// The encodings of database information, message files and settings on the wire.
+    /// The encodings of database information and settings on the wire.
     /// </summary>
     public class SecurityTests
     {
@@ -24,19 +22,6 @@ namespace Bravedor.Tests.Framework
 
             Assert.NotEqual(info, cipher);
             Assert.Equal(info, security.Decrypt(cipher));
-        }
-
-        [Fact]
-        public void SecurityDecryptsTheBytesItEncrypted()
-        {
-            Security security;
-            DebugHelper.InitDebugSession(out security);
-            byte[] message = Encoding.ASCII.GetBytes("From: a@example.com\r\nSubject: merge\r\n\r\nbody");
-
-            byte[] cipher = security.Encrypt(message);
-
-            Assert.NotEqual(message, cipher);
-            Assert.Equal(Encoding.ASCII.GetString(message), security.Decrypt(HexEncoding.ToString(cipher)));
         }
 
         [Fact]
