@@ -21,14 +21,14 @@ namespace Bravedor.Tests.Outlook
     [Collection("Web provider")]
     public class HistoryServiceTests
     {
-        private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "data", "001");
+        private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "examples", "OutlookHost");
 
         [Fact]
         public void QueuedHistoryReachesTheServerAndComesBackAsAGuid()
         {
             WebProvider.Reset("Sales");
             WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
-            EmailHistoryInfo info = Queue(provider, "known.eml");
+            EmailHistoryInfo info = Queue(provider, "sample.eml");
 
             Guid id = new Guid(Recorder(provider).Record(info));
 
@@ -49,11 +49,11 @@ namespace Bravedor.Tests.Outlook
                 ((IErrorMessageHandlerService)provider.GetService(typeof(IErrorMessageHandlerService))).ProcessErrorEvent(e, 1, DateTime.Now, out retry));
             Assert.False(retry);
 
-            EmailHistoryInfo other = Queue(provider, "known.eml");
+            EmailHistoryInfo other = Queue(provider, "sample.eml");
             other.DatabaseInformation = new WebDatabaseInfo(WebProvider.ServerHost, "Sales", "zoe", "x", false, WebProvider.ServerUrl, "");
             Assert.Same(other.DatabaseInformation, Assert.Throws<AddressBookEntryNotFoundException>(() => Recorder(provider).Record(other)).AdrressBook);
 
-            EmailHistoryInfo empty = Queue(provider, "known.eml");
+            EmailHistoryInfo empty = Queue(provider, "sample.eml");
             File.WriteAllText(empty.DataFileName, "");
             Assert.Equal("ZeroLengthEncrypedFileStringException", Assert.ThrowsAny<Exception>(() => Recorder(provider).Record(empty)).GetType().Name);
             Assert.Throws<FileNotFoundException>(() => Recorder(provider).Record(empty));
@@ -65,7 +65,7 @@ namespace Bravedor.Tests.Outlook
             }
             provider = new WebHistoryQueueProvider();
             Assert.Equal("Bravedor.Framework.InvalidLogonException",
-                Assert.Throws<HistoryException>(() => Recorder(provider).Record(Queue(provider, "known.eml"))).ErrorType);
+                Assert.Throws<HistoryException>(() => Recorder(provider).Record(Queue(provider, "sample.eml"))).ErrorType);
         }
 
         [Fact]
@@ -73,7 +73,7 @@ namespace Bravedor.Tests.Outlook
         {
             WebProvider.Reset("Sales");
             WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
-            EmailHistoryInfo info = Queue(provider, "known.eml");
+            EmailHistoryInfo info = Queue(provider, "sample.eml");
             info.MessageInfo = Headers(info);
             Func<Exception> failure = Drive(form =>
             {
@@ -85,7 +85,7 @@ namespace Bravedor.Tests.Outlook
                 DataGridView attach = Find<DataGridView>(form, "gridAttach");
                 PagedDataPager pager = Find<PagedDataPager>(form, "pagedDataPager1");
                 WaitFor(() => from.Rows.Count == 20 && attach.Rows.Count == 1, 0);
-                Assert.Equal("tess.tester@example.org", Contact(attach.Rows[0]).EmailAddress);
+                Assert.Equal("sam.sender@example.com", Contact(attach.Rows[0]).EmailAddress);
                 Assert.True(pager.TotalPages >= 3);
 
                 string first = Contact(from.Rows[0]).LastName;
@@ -137,8 +137,8 @@ namespace Bravedor.Tests.Outlook
             {
                 if (form is NewContact)
                 {
-                    Assert.Equal("Tess", Find<TextBox>(form, "firstNameTxt").Text);
-                    Assert.Equal("tess.tester@example.org", Find<TextBox>(form, "emailTxt").Text);
+                    Assert.Equal("Sam", Find<TextBox>(form, "firstNameTxt").Text);
+                    Assert.Equal("sam.sender@example.com", Find<TextBox>(form, "emailTxt").Text);
                     Find<TextBox>(form, "lastNameTxt").Text = "Newcomer";
                     Find<TextBox>(form, "emailTxt").Text = email;
                     form.AcceptButton.PerformClick();
