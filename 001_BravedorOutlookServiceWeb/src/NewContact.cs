@@ -9,22 +9,11 @@ namespace Bravedor.Outlook.Service.Web
     /// <summary>
     /// Dialog that creates a new contact in a database through the history web service.
     /// </summary>
-    public class NewContact : Form
+    public partial class NewContact : Form
     {
         private IServiceProvider services;
         private IDatabaseInfo database;
         private OutlookContact createdContact;
-
-        private Label firstNameLbl;
-        private TextBox firstNameTxt;
-        private Label lastNameLbl;
-        private TextBox lastNameTxt;
-        private Label companyLbl;
-        private TextBox companyTxt;
-        private Label emailLbl;
-        private TextBox emailTxt;
-        private Button btnOK;
-        private Button btnCancel;
 
         public NewContact(IServiceProvider services)
         {
@@ -92,76 +81,6 @@ namespace Bravedor.Outlook.Service.Web
                 this.createdContact.ID = id;
                 this.DialogResult = DialogResult.OK;
             }
-        }
-
-        private void InitializeComponent()
-        {
-            this.firstNameLbl = new Label();
-            this.firstNameTxt = new TextBox();
-            this.lastNameLbl = new Label();
-            this.lastNameTxt = new TextBox();
-            this.companyLbl = new Label();
-            this.companyTxt = new TextBox();
-            this.emailLbl = new Label();
-            this.emailTxt = new TextBox();
-            this.btnOK = new Button();
-            this.btnCancel = new Button();
-            this.SuspendLayout();
-            Label[] labels = { this.firstNameLbl, this.lastNameLbl, this.companyLbl, this.emailLbl };
-            TextBox[] boxes = { this.firstNameTxt, this.lastNameTxt, this.companyTxt, this.emailTxt };
-            string[] texts = { "&First name:", "&Last name:", "&Company:", "&E-mail:" };
-            for (int i = 0; i < labels.Length; i++)
-            {
-                labels[i].AutoSize = true;
-                labels[i].Location = new System.Drawing.Point(12, 15 + i * 28);
-                labels[i].Text = texts[i];
-                labels[i].TabIndex = i * 2;
-                boxes[i].Location = new System.Drawing.Point(100, 12 + i * 28);
-                boxes[i].Size = new System.Drawing.Size(260, 20);
-                boxes[i].TabIndex = i * 2 + 1;
-                this.Controls.Add(labels[i]);
-                this.Controls.Add(boxes[i]);
-            }
-            this.firstNameTxt.Name = "firstNameTxt";
-            this.lastNameTxt.Name = "lastNameTxt";
-            this.companyTxt.Name = "companyTxt";
-            this.emailTxt.Name = "emailTxt";
-            // 
-            // btnOK
-            // 
-            this.btnOK.Location = new System.Drawing.Point(204, 130);
-            this.btnOK.Name = "btnOK";
-            this.btnOK.Size = new System.Drawing.Size(75, 23);
-            this.btnOK.TabIndex = 8;
-            this.btnOK.Text = "OK";
-            this.btnOK.Click += new EventHandler(this.btnOK_Click);
-            // 
-            // btnCancel
-            // 
-            this.btnCancel.DialogResult = DialogResult.Cancel;
-            this.btnCancel.Location = new System.Drawing.Point(285, 130);
-            this.btnCancel.Name = "btnCancel";
-            this.btnCancel.Size = new System.Drawing.Size(75, 23);
-            this.btnCancel.TabIndex = 9;
-            this.btnCancel.Text = "Cancel";
-            // 
-            // NewContact
-            // 
-            this.AcceptButton = this.btnOK;
-            this.CancelButton = this.btnCancel;
-            this.ClientSize = new System.Drawing.Size(372, 165);
-            this.Controls.Add(this.btnOK);
-            this.Controls.Add(this.btnCancel);
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.Name = "NewContact";
-            this.ShowIcon = false;
-            this.ShowInTaskbar = false;
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "New Contact";
-            this.ResumeLayout(false);
-            this.PerformLayout();
         }
     }
 }

@@ -12,11 +12,12 @@ namespace Bravedor.Outlook.Service.Web.Controls
         private int totalPages;
         private int currentPage;
 
-        private Button firstButton;
-        private Button previousButton;
-        private Label pageLabel;
-        private Button nextButton;
-        private Button lastButton;
+        private System.ComponentModel.IContainer components = null;
+        private System.Windows.Forms.Button firstButton;
+        private System.Windows.Forms.Button previousButton;
+        private System.Windows.Forms.Label pageLabel;
+        private System.Windows.Forms.Button nextButton;
+        private System.Windows.Forms.Button lastButton;
 
         /// <summary>
         /// Raised when CurrentPage changes, whether by a button or by setting the property.
@@ -92,34 +93,45 @@ namespace Bravedor.Outlook.Service.Web.Controls
             CurrentPage = this.totalPages;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
         private void InitializeComponent()
         {
-            this.firstButton = new Button();
-            this.previousButton = new Button();
-            this.pageLabel = new Label();
-            this.nextButton = new Button();
-            this.lastButton = new Button();
+            this.firstButton = new System.Windows.Forms.Button();
+            this.previousButton = new System.Windows.Forms.Button();
+            this.pageLabel = new System.Windows.Forms.Label();
+            this.nextButton = new System.Windows.Forms.Button();
+            this.lastButton = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // firstButton
             // 
-            this.firstButton.Image = Properties.Resources.first;
+            this.firstButton.Image = global::Bravedor.Outlook.Service.Web.Properties.Resources.first;
             this.firstButton.Location = new System.Drawing.Point(0, 2);
             this.firstButton.Name = "firstButton";
             this.firstButton.Size = new System.Drawing.Size(30, 23);
             this.firstButton.TabIndex = 0;
             this.firstButton.Text = "|<";
-            this.firstButton.Click += new EventHandler(this.firstButton_Click);
+            this.firstButton.Click += new System.EventHandler(this.firstButton_Click);
             // 
             // previousButton
             // 
-            this.previousButton.Image = Properties.Resources.previous;
+            this.previousButton.Image = global::Bravedor.Outlook.Service.Web.Properties.Resources.previous;
             this.previousButton.Location = new System.Drawing.Point(32, 2);
             this.previousButton.Name = "previousButton";
             this.previousButton.Size = new System.Drawing.Size(30, 23);
             this.previousButton.TabIndex = 1;
             this.previousButton.Text = "<";
-            this.previousButton.Click += new EventHandler(this.previousButton_Click);
+            this.previousButton.Click += new System.EventHandler(this.previousButton_Click);
             // 
             // pageLabel
             // 
@@ -131,23 +143,23 @@ namespace Bravedor.Outlook.Service.Web.Controls
             // 
             // nextButton
             // 
-            this.nextButton.Image = Properties.Resources.next;
+            this.nextButton.Image = global::Bravedor.Outlook.Service.Web.Properties.Resources.next;
             this.nextButton.Location = new System.Drawing.Point(146, 2);
             this.nextButton.Name = "nextButton";
             this.nextButton.Size = new System.Drawing.Size(30, 23);
             this.nextButton.TabIndex = 3;
             this.nextButton.Text = ">";
-            this.nextButton.Click += new EventHandler(this.nextButton_Click);
+            this.nextButton.Click += new System.EventHandler(this.nextButton_Click);
             // 
             // lastButton
             // 
-            this.lastButton.Image = Properties.Resources.last;
+            this.lastButton.Image = global::Bravedor.Outlook.Service.Web.Properties.Resources.last;
             this.lastButton.Location = new System.Drawing.Point(178, 2);
             this.lastButton.Name = "lastButton";
             this.lastButton.Size = new System.Drawing.Size(30, 23);
             this.lastButton.TabIndex = 4;
             this.lastButton.Text = ">|";
-            this.lastButton.Click += new EventHandler(this.lastButton_Click);
+            this.lastButton.Click += new System.EventHandler(this.lastButton_Click);
             // 
             // PagedDataPager
             // 
@@ -160,5 +172,7 @@ namespace Bravedor.Outlook.Service.Web.Controls
             this.Size = new System.Drawing.Size(210, 27);
             this.ResumeLayout(false);
         }
+
+        #endregion
     }
 }
