@@ -154,7 +154,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public AMMFileState State
         {
-            get { return state; }
+            get
+            {
+                return this.state;
+            }
         }
 
         /// <summary>
@@ -162,7 +165,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public AMMOutputType Output
         {
-            get { return output; }
+            get
+            {
+                return this.output;
+            }
         }
 
         /// <summary>
@@ -170,7 +176,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public string Template
         {
-            get { return template; }
+            get
+            {
+                return this.template;
+            }
         }
 
         /// <summary>
@@ -178,7 +187,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public string Quote
         {
-            get { return quote; }
+            get
+            {
+                return this.quote;
+            }
         }
 
         /// <summary>
@@ -186,7 +198,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public string QuoteNumber
         {
-            get { return quoteNumber; }
+            get
+            {
+                return this.quoteNumber;
+            }
         }
 
         /// <summary>
@@ -194,7 +209,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public List<WebMailMergeProductInfo> Products
         {
-            get { return products; }
+            get
+            {
+                return this.products;
+            }
         }
 
         /// <summary>
@@ -202,7 +220,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public ContactDataList Contacts
         {
-            get { return contacts; }
+            get
+            {
+                return this.contacts;
+            }
         }
 
         /// <summary>
@@ -210,7 +231,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public SortedList<string, WebMailMergeFieldDescriptor> Fields
         {
-            get { return fields; }
+            get
+            {
+                return this.fields;
+            }
         }
 
         /// <summary>
@@ -218,7 +242,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public HistoryInfo History
         {
-            get { return history; }
+            get
+            {
+                return this.history;
+            }
         }
 
         /// <summary>
@@ -226,7 +253,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public XmlNode EmailNode
         {
-            get { return emailNode; }
+            get
+            {
+                return this.emailNode;
+            }
         }
 
         /// <summary>
@@ -234,7 +264,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public string SaveFilename
         {
-            get { return saveFilename; }
+            get
+            {
+                return this.saveFilename;
+            }
         }
     }
 }

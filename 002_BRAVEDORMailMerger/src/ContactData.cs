@@ -29,7 +29,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public string Id
         {
-            get { return id; }
+            get
+            {
+                return this.id;
+            }
         }
 
         /// <summary>
@@ -46,7 +49,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public string EmailAddress
         {
-            get { return GetValue(EMAIL_FIELD); }
+            get
+            {
+                return GetValue(EMAIL_FIELD);
+            }
         }
 
         /// <summary>
@@ -54,7 +60,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public string FullName
         {
-            get { return GetValue(NAME_FIELD); }
+            get
+            {
+                return GetValue(NAME_FIELD);
+            }
         }
     }
 
@@ -105,7 +114,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public IMergeContact MyRecord
         {
-            get { return myRecord; }
+            get
+            {
+                return this.myRecord;
+            }
         }
 
         /// <summary>
@@ -113,7 +125,10 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public bool HadInvalidContacts
         {
-            get { return hadInvalidContacts; }
+            get
+            {
+                return this.hadInvalidContacts;
+            }
         }
     }
 }

@@ -48,8 +48,14 @@ namespace BRAVEDORMailMerger
         /// </summary>
         public bool AttachDocument
         {
-            get { return attachDocument; }
-            set { attachDocument = value; }
+            get
+            {
+                return this.attachDocument;
+            }
+            set
+            {
+                this.attachDocument = value;
+            }
         }
 
         /// <summary>
