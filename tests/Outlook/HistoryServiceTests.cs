@@ -9,6 +9,7 @@ using Bravedor.Outlook.Service.Shared;
 using Bravedor.Outlook.Service.Web;
 using Bravedor.Outlook.Service.Web.Controls;
 using Bravedor.Outlook.Service.Web.OutlookHistoryService;
+using Bravedor.Tests.MailMerger;
 using Microsoft.Win32;
 using Xunit;
 
@@ -160,6 +161,20 @@ namespace Bravedor.Tests.Outlook
             Assert.NotEqual(Guid.Empty, new Guid(answer));
         }
 
+        [Fact]
+        public void AttachmentOptionStoresTheMessageBesideTheHistory()
+        {
+            WebProvider.Reset("Sales");
+            WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
+            IUserInterface options = (IUserInterface)provider.GetService(typeof(IUserInterface));
+            ((RadioButton)options.OptionsControl.Controls.Find("asAttachmentRB", true)[0]).Checked = true;
+            options.Save();
+
+            string id = Recorder(provider).Record(Queue(provider, "sample.eml"));
+
+            Assert.True(File.Exists(Path.Combine(MergerRun.ServerData, "histories", id + ".message.encrypted")));
+        }
+
         /// <summary>
         /// Queues a copy of a message with its history data file, as the add-in does for a sent e-mail
         /// recorded to its recipients (the message's headers are read when it is recorded).
@@ -169,7 +184,7 @@ namespace Bravedor.Tests.Outlook
             IConfigurationService config = (IConfigurationService)provider.GetService(typeof(IConfigurationService));
             EmailHistoryInfo info = new EmailHistoryInfo();
             info.DatabaseInformation = config.Database;
-            info.HistoryFormatOptions = HistoryFormatOptions.SubjectAndMessage;
+            info.HistoryFormatOptions = config.FormatSendOption;
             info.RecordToEmailAddresses = true;
             info.DataFileName = Path.GetTempFileName();
             info.MessageFileLocation = Path.GetTempFileName();
