@@ -323,6 +323,9 @@ namespace Bravedor.Outlook.Service.Web
             // attached it; it is attached once again below.
             this.selectBravedorDatabaseControl.SelectedIndexChanged -= new EventHandler(selectBravedorDatabaseControl_SelectedIndexChanged);
             DatabaseControlHelper.LoadControl(this.selectBravedorDatabaseControl);
+            // The box shows the database the dialog is opened for where it is listed.
+            if (this.selectBravedorDatabaseControl.Items.Contains(databaseinfo))
+                this.selectBravedorDatabaseControl.SelectedItem = databaseinfo;
             this.selectBravedorDatabaseControl.SelectedIndexChanged += new EventHandler(selectBravedorDatabaseControl_SelectedIndexChanged);
 			
 			this.MAX_CACHE = 10;

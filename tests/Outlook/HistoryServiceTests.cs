@@ -9,6 +9,7 @@ using Bravedor.Outlook.Service.Shared;
 using Bravedor.Outlook.Service.Web;
 using Bravedor.Outlook.Service.Web.Controls;
 using Bravedor.Outlook.Service.Web.OutlookHistoryService;
+using Bravedor.Security.Cryptography;
 using Bravedor.Tests.MailMerger;
 using Microsoft.Win32;
 using Xunit;
@@ -173,6 +174,40 @@ namespace Bravedor.Tests.Outlook
             string id = Recorder(provider).Record(Queue(provider, "sample.eml"));
 
             Assert.True(File.Exists(Path.Combine(MergerRun.ServerData, "histories", id + ".message.encrypted")));
+        }
+
+        [Fact]
+        public void PickerOnANonDefaultHistoryDatabaseRecordsThere()
+        {
+            WebProvider.Reset("Sales", "Support");
+            WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
+            Bravedor.Security.Cryptography.Security security;
+            DebugHelper.InitDebugSession(out security);
+            ((WebOutlookAddressBookService)provider.GetService(typeof(IOutlookAddressBookService))).SaveAddressBook(2, new WebDatabaseInfo(
+                WebProvider.ServerHost, "Support", "carol", security.EncryptToString("secret3"), false, WebProvider.ServerUrl, "APFWOutlookSrvc"));
+            IUserInterface options = (IUserInterface)provider.GetService(typeof(IUserInterface));
+            ((ComboBox)options.OptionsControl.Controls["historyDBCombo"]).SelectedIndex = 1;
+            options.Save();
+            EmailHistoryInfo info = Queue(provider, "sample.eml");
+            info.MessageInfo = Headers(info);
+            Func<Exception> failure = Drive(form =>
+            {
+                DataGridView from = form is SelectContactsDialog ? Find<DataGridView>(form, "gridFrom") : null;
+                if (from == null || from.Rows.Count == 0)
+                {
+                    return false;
+                }
+                Assert.Equal("Support", Find<SelectBravedorDatabaseControl>(form, "selectBravedorDatabaseControl").SelectedItem.Database);
+                from.Rows[1].Selected = true;
+                Find<Button>(form, "buttonAddSelected").PerformClick();
+                Find<Button>(form, "btnOK").PerformClick();
+                return true;
+            });
+
+            string answer = Recorder(provider).SelectContactsRecord(null, info);
+
+            Assert.Null(failure());
+            Assert.Contains("database=\"Support\"", File.ReadAllText(Path.Combine(MergerRun.ServerData, "histories", answer + ".xml")));
         }
 
         /// <summary>
