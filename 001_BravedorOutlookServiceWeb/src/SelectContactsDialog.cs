@@ -1253,7 +1253,8 @@ namespace Bravedor.Outlook.Service.Web
                     this.wdi = dbInfo;
                     try
                     {
-                        webhelper.TestLogon(dbInfo);
+                        if (webhelper.TestLogon(dbInfo) == false)
+                            throw new ApplicationException(WebErrorMessageHandlerService.ErrorMessages.GetMessage("Bravedor.Framework.InvalidLogonException"));
                         show = true;
                     }
                     catch (ApplicationException ax)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -208,6 +209,51 @@ namespace Bravedor.Tests.Outlook
 
             Assert.Null(failure());
             Assert.Contains("database=\"Support\"", File.ReadAllText(Path.Combine(MergerRun.ServerData, "histories", answer + ".xml")));
+        }
+
+        [Fact]
+        public void SwitchToABookWithAWrongPasswordIsRefusedOnce()
+        {
+            // The registry script gives Support alice's user name and password, which Support refuses.
+            WebProvider.Reset("Sales", "Support");
+            WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
+            EmailHistoryInfo info = Queue(provider, "sample.eml");
+            info.MessageInfo = Headers(info);
+            List<string> messages = new List<string>();
+            Guid first = Guid.Empty;
+            int ticks = 0;
+            Func<Exception> failure = Drive(form =>
+            {
+                if (form.GetType().Name == "MessageBoxForm")
+                {
+                    messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+                    form.Close();
+                    return false;
+                }
+                DataGridView from = form is SelectContactsDialog ? Find<DataGridView>(form, "gridFrom") : null;
+                if (from == null || from.Rows.Count == 0)
+                {
+                    return false;
+                }
+                if (ticks++ == 0)
+                {
+                    first = Contact(from.Rows[0]).ID;
+                    SelectBravedorDatabaseControl box = Find<SelectBravedorDatabaseControl>(form, "selectBravedorDatabaseControl");
+                    form.BeginInvoke(new MethodInvoker(() => box.SelectedItem = box.Items[1]));
+                }
+                if (ticks < 6)
+                {
+                    return false;
+                }
+                Assert.Equal(first, Contact(from.Rows[0]).ID);
+                Find<Button>(form, "btnCancel").PerformClick();
+                return true;
+            });
+
+            Assert.Null(Recorder(provider).SelectContactsRecord(null, info));
+
+            Assert.Null(failure());
+            Assert.Equal(new[] { "The server refused the user name or password of the address book." }, messages);
         }
 
         /// <summary>
