@@ -1,7 +1,7 @@
 // Stand-in for the product's servers: the Outlook history service (APFWHistoryService.asmx) and
 // the mail-merge history service (Service.asmx, WriteHistory2), answering from the data files.
 // Answers follow what the clients expect: a string result of "" means success, a number from
-// GetContacts means that many contacts of the request were found or created, and a failed logon
+// GetContacts means that many contacts of the request were found, and a failed logon
 // or a history without contacts gives the exception type name the clients look for.
 using System;
 using System.Collections.Generic;
@@ -195,7 +195,7 @@ namespace Bravedor.StandInServer
                         {
                             throw new SoapFault("No contact to create.");
                         }
-                        ContactRecord record = FindOrCreate(logon[1], request.Contact, false);
+                        ContactRecord record = Create(logon[1], request.Contact);
                         request.Contact.ID = record.ID;
                         ret.Add(new KeyValuePair<string, object>(name + "Result", record.ID));
                         ret.Add(new KeyValuePair<string, object>("request", request));
@@ -216,7 +216,7 @@ namespace Bravedor.StandInServer
         /// <summary>
         /// Fills request with a page of contacts (all of the database, of a company or of a group),
         /// searched, sorted and paged as it asks. Contacts of the request without an ID are found by
-        /// e-mail address or created, and go first; the answer is then their number.
+        /// e-mail address (none is created), and those found go first; the answer is then their number.
         /// </summary>
         private string GetContacts(string name, ContactsRequest request, string dbInfo, string filterId)
         {
@@ -229,10 +229,8 @@ namespace Bravedor.StandInServer
             List<OutlookContact> found = new List<OutlookContact>();
             if (request.Contacts != null)
             {
-                foreach (OutlookContact contact in request.Contacts.Where(c => c != null && c.ID == Guid.Empty))
-                {
-                    found.Add(ToContact(FindOrCreate(database, contact, true)));
-                }
+                found.AddRange(store.Contacts(database).Where(c => request.Contacts.Any(r => r != null && r.ID == Guid.Empty
+                    && string.Equals(r.EmailAddress, c.EmailAddress, StringComparison.OrdinalIgnoreCase))).Select(ToContact));
             }
 
             IEnumerable<ContactRecord> contacts = store.Contacts(database);
@@ -391,27 +389,19 @@ namespace Bravedor.StandInServer
             return null;
         }
 
-        private ContactRecord FindOrCreate(string database, OutlookContact contact, bool findByAddress)
+        private ContactRecord Create(string database, OutlookContact contact)
         {
-            ContactRecord record = null;
-            if (findByAddress && !string.IsNullOrEmpty(contact.EmailAddress))
+            ContactRecord record = new ContactRecord { Database = database, FirstName = contact.FirstName, LastName = contact.LastName,
+                Company = contact.Company, EmailAddress = contact.EmailAddress };
+            if (string.IsNullOrEmpty(record.FirstName) && string.IsNullOrEmpty(record.LastName))
             {
-                record = store.Contacts(database).FirstOrDefault(c => string.Equals(c.EmailAddress, contact.EmailAddress, StringComparison.OrdinalIgnoreCase));
+                // Only a display name: "First Last", or the address alone.
+                string name = (contact.Name ?? string.Empty).Trim();
+                int space = name.LastIndexOf(' ');
+                record.FirstName = space > 0 ? name.Substring(0, space) : string.Empty;
+                record.LastName = space > 0 ? name.Substring(space + 1) : (name.Length > 0 ? name : contact.EmailAddress);
             }
-            if (record == null)
-            {
-                record = new ContactRecord { Database = database, FirstName = contact.FirstName, LastName = contact.LastName,
-                    Company = contact.Company, EmailAddress = contact.EmailAddress };
-                if (string.IsNullOrEmpty(record.FirstName) && string.IsNullOrEmpty(record.LastName))
-                {
-                    // Only a display name (the sender of a mail): "First Last", or the address alone.
-                    string name = (contact.Name ?? string.Empty).Trim();
-                    int space = name.LastIndexOf(' ');
-                    record.FirstName = space > 0 ? name.Substring(0, space) : string.Empty;
-                    record.LastName = space > 0 ? name.Substring(space + 1) : (name.Length > 0 ? name : contact.EmailAddress);
-                }
-                store.AddContact(record);
-            }
+            store.AddContact(record);
             return record;
         }
 

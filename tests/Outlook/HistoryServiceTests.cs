@@ -76,7 +76,7 @@ namespace Bravedor.Tests.Outlook
         {
             WebProvider.Reset("Sales");
             WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
-            EmailHistoryInfo info = Queue(provider, "sample.eml");
+            EmailHistoryInfo info = Queue(provider, "reply.eml");
             info.MessageInfo = Headers(info);
             Func<Exception> failure = Drive(form =>
             {
@@ -88,7 +88,7 @@ namespace Bravedor.Tests.Outlook
                 DataGridView attach = Find<DataGridView>(form, "gridAttach");
                 PagedDataPager pager = Find<PagedDataPager>(form, "pagedDataPager1");
                 WaitFor(() => from.Rows.Count == 20 && attach.Rows.Count == 1, 0);
-                Assert.Equal("sam.sender@example.com", Contact(attach.Rows[0]).EmailAddress);
+                Assert.Equal("anna.adams@northwind.example", Contact(attach.Rows[0]).EmailAddress);
                 Assert.True(pager.TotalPages >= 3);
 
                 string first = Contact(from.Rows[0]).LastName;
@@ -135,22 +135,21 @@ namespace Bravedor.Tests.Outlook
             WebHistoryQueueProvider provider = new WebHistoryQueueProvider();
             EmailHistoryInfo info = Queue(provider, "unknown.eml");
             info.MessageInfo = Headers(info);
-            string email = Guid.NewGuid().ToString("N") + "@new.example";
+            string email = "sam.sender@example.com";
             Func<Exception> failure = Drive(form =>
             {
                 if (form is NewContact)
                 {
                     Assert.Equal("Sam", Find<TextBox>(form, "firstNameTxt").Text);
-                    Assert.Equal("sam.sender@example.com", Find<TextBox>(form, "emailTxt").Text);
+                    Assert.Equal(email, Find<TextBox>(form, "emailTxt").Text);
                     Find<TextBox>(form, "lastNameTxt").Text = "Newcomer";
-                    Find<TextBox>(form, "emailTxt").Text = email;
                     form.AcceptButton.PerformClick();
                     return false;
                 }
                 DataGridView attach = form is SelectContactsDialog ? Find<DataGridView>(form, "gridAttach") : null;
                 if (attach != null && attach.Rows.Cast<DataGridViewRow>().Any(r => Contact(r).EmailAddress == email))
                 {
-                    Assert.NotEqual(Guid.Empty, Contact(attach.Rows[attach.Rows.Count - 1]).ID);
+                    Assert.NotEqual(Guid.Empty, Contact(Assert.Single(attach.Rows.Cast<DataGridViewRow>())).ID);
                     Find<Button>(form, "btnOK").PerformClick();
                     return true;
                 }
@@ -161,6 +160,7 @@ namespace Bravedor.Tests.Outlook
 
             Assert.Null(failure());
             Assert.NotEqual(Guid.Empty, new Guid(answer));
+            Assert.Single(File.ReadAllLines(Path.Combine(MergerRun.ServerData, "contacts.txt")), l => l.EndsWith("\t" + email));
         }
 
         [Fact]
