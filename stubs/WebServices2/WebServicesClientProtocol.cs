@@ -97,43 +97,9 @@ namespace Microsoft.Web.Services2
                 set { contentType = value; }
             }
 
-            public override Uri RequestUri
-            {
-                get { return inner.RequestUri; }
-            }
-
-            public override int Timeout
-            {
-                get { return inner.Timeout; }
-                set { inner.Timeout = value; }
-            }
-
-            public override ICredentials Credentials
-            {
-                get { return inner.Credentials; }
-                set { inner.Credentials = value; }
-            }
-
-            public override bool PreAuthenticate
-            {
-                get { return inner.PreAuthenticate; }
-                set { inner.PreAuthenticate = value; }
-            }
-
-            public override IWebProxy Proxy
-            {
-                get { return inner.Proxy; }
-                set { inner.Proxy = value; }
-            }
-
             public override Stream GetRequestStream()
             {
                 return envelope;
-            }
-
-            public override void Abort()
-            {
-                inner.Abort();
             }
 
             public override WebResponse GetResponse()
