@@ -4,10 +4,10 @@
 //
 //   mono OutlookHost.exe options
 //       shows the options page in a window; OK saves what was changed.
-//   mono OutlookHost.exe record MESSAGE.eml [DATA.xml]
+//   mono OutlookHost.exe record MESSAGE.eml
 //       queues a copy of the saved message with its history data file (written from the message, to be
-//       recorded to the recipients' contacts, when none is given) and records it; prints the service's
-//       answer, or the message the error rules give and whether the queue would retry.
+//       recorded to the recipients' contacts) and records it; prints the service's answer, or the message
+//       the error rules give and whether the queue would retry.
 //   mono OutlookHost.exe select MESSAGE.eml
 //       opens the contact picker for a copy of the message and records it to the contacts chosen.
 //   mono OutlookHost.exe newcontact MESSAGE.eml
@@ -43,10 +43,10 @@ namespace OutlookHost
                     ShowOptions((IUserInterface)provider.GetService(typeof(IUserInterface)));
                     return 0;
                 case "record":
-                    return Record(provider, Queue(provider, args[1], args.Length > 2 ? args[2] : null));
+                    return Record(provider, Queue(provider, args[1]));
                 case "select":
                 case "newcontact":
-                    EmailHistoryInfo info = Queue(provider, args[1], null);
+                    EmailHistoryInfo info = Queue(provider, args[1]);
                     EmailMessageInfo message = new EmailMessageInfo();
                     EmailMessageInfo.PopulateMessageInfo(info.MessageFileLocation, message, null);
                     info.MessageInfo = message;
@@ -62,7 +62,7 @@ namespace OutlookHost
                     Console.WriteLine("address books left: " + AddressBooks(provider).RemoveAddressBook(int.Parse(args[1])));
                     return 0;
             }
-            Console.Error.WriteLine("usage: OutlookHost options | record MESSAGE [DATA] | select MESSAGE | newcontact MESSAGE | save SLOT HOST DATABASE USER PASSWORD URL [VIRTUALNAME] | remove SLOT");
+            Console.Error.WriteLine("usage: OutlookHost options | record MESSAGE | select MESSAGE | newcontact MESSAGE | save SLOT HOST DATABASE USER PASSWORD URL [VIRTUALNAME] | remove SLOT");
             return 2;
         }
 
@@ -89,10 +89,10 @@ namespace OutlookHost
         }
 
         /// <summary>
-        /// Puts copies of the message and data file into the queue folder, as the add-in queues a sent
-        /// e-mail; the data file is written from the message when none is given.
+        /// Puts a copy of the message and its data file, written from the message, into the queue folder,
+        /// as the add-in queues a sent e-mail.
         /// </summary>
-        static EmailHistoryInfo Queue(WebHistoryQueueProvider provider, string messageFile, string dataFile)
+        static EmailHistoryInfo Queue(WebHistoryQueueProvider provider, string messageFile)
         {
             IConfigurationService config = (IConfigurationService)provider.GetService(typeof(IConfigurationService));
             string name = Path.Combine(provider.QueuePath, Guid.NewGuid().ToString());
@@ -105,19 +105,12 @@ namespace OutlookHost
             info.MessageFileLocation = name + ".eml";
             info.DataFileName = name + ".xml";
             File.Copy(messageFile, info.MessageFileLocation);
-            if (dataFile != null)
-            {
-                File.Copy(dataFile, info.DataFileName);
-            }
-            else
-            {
-                EmailMessageInfo message = new EmailMessageInfo();
-                EmailMessageInfo.PopulateMessageInfo(info.MessageFileLocation, message, null);
-                ((IHistoryXMLWriterService)provider.GetService(typeof(IHistoryXMLWriterService))).CreateHistoryXMLFile(
-                    info.DataFileName, info.MessageFileLocation, OutlookHistoryType.OutlookHistory, info.HistoryFormatOptions,
-                    info.HistoryPrivateOption, false, false, true, false, QuickAttachContactType.NoneSelected, false,
-                    new IContact[0], info.DatabaseInformation, message);
-            }
+            EmailMessageInfo message = new EmailMessageInfo();
+            EmailMessageInfo.PopulateMessageInfo(info.MessageFileLocation, message, null);
+            ((IHistoryXMLWriterService)provider.GetService(typeof(IHistoryXMLWriterService))).CreateHistoryXMLFile(
+                info.DataFileName, info.MessageFileLocation, OutlookHistoryType.OutlookHistory, info.HistoryFormatOptions,
+                info.HistoryPrivateOption, false, false, true, false, QuickAttachContactType.NoneSelected, false,
+                new IContact[0], info.DatabaseInformation, message);
             return info;
         }
 
