@@ -2,8 +2,8 @@
 // A workbook is kept as the bytes of its file. With Visible = true each open workbook has a window with
 // Save (raises WorkbookBeforeSave, then writes the file unless cancelled) and Quit.
 using System;
+using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using Microsoft.Office.StandIn;
 
 namespace Microsoft.Office.Interop.Excel
@@ -16,7 +16,7 @@ namespace Microsoft.Office.Interop.Excel
     /// <summary>
     /// The Excel application.
     /// </summary>
-    public class Application
+    public class Application : IFileApplication
     {
         private Workbooks workbooks;
         private bool visible;
@@ -84,8 +84,19 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
-        internal void Save(Workbook wb)
+        bool IFileApplication.Shown
         {
+            get { return visible; }
+        }
+
+        IList IFileApplication.OpenFiles
+        {
+            get { return workbooks.List; }
+        }
+
+        void IFileApplication.Save(FileDocument doc)
+        {
+            Workbook wb = (Workbook)doc;
             bool cancel = false;
             if (WorkbookBeforeSave != null)
             {
@@ -126,43 +137,19 @@ namespace Microsoft.Office.Interop.Excel
         /// </summary>
         public Workbook Open(string Filename, params object[] options)
         {
-            Workbook wb = new Workbook(application, Path.GetFullPath(Filename));
-            List.Add(wb);
-            wb.UpdateWindow();
-            return wb;
+            return new Workbook(application, Filename);
         }
     }
 
     /// <summary>
     /// A workbook, kept as the bytes of its file.
     /// </summary>
-    public class Workbook
+    public class Workbook : FileDocument
     {
-        private Application application;
-        private byte[] bytes;
-        private Microsoft.Office.Core.DocumentProperties properties = new Microsoft.Office.Core.DocumentProperties();
-
-        internal StandInWindow Form;
-
         internal Workbook(Application app, string path)
+            : base(app, path)
         {
-            application = app;
-            FullName = path;
-            bytes = File.ReadAllBytes(path);
             Saved = true;
-        }
-
-        /// <summary>
-        /// Path of the file.
-        /// </summary>
-        public string FullName { get; private set; }
-
-        /// <summary>
-        /// File name.
-        /// </summary>
-        public string Name
-        {
-            get { return Path.GetFileName(FullName); }
         }
 
         /// <summary>
@@ -171,42 +158,11 @@ namespace Microsoft.Office.Interop.Excel
         public bool Saved { get; set; }
 
         /// <summary>
-        /// Custom properties (a DocumentProperties).
-        /// </summary>
-        public object CustomDocumentProperties
-        {
-            get { return properties; }
-        }
-
-        /// <summary>
         /// Writes the workbook to a file, keeping its own path.
         /// </summary>
         public void SaveCopyAs(object Filename)
         {
-            File.WriteAllBytes(Convert.ToString(Filename), bytes);
-        }
-
-        internal void Close()
-        {
-            application.Workbooks.List.Remove(this);
-            if (Form != null)
-            {
-                StandInWindow form = Form;
-                Form = null;
-                form.CloseWindow();
-            }
-        }
-
-        internal void UpdateWindow()
-        {
-            if (application.Visible && Form == null)
-            {
-                Form = StandInWindow.OpenFile(FullName, bytes.Length, delegate { application.Save(this); }, application.Quit, delegate
-                {
-                    Form = null;
-                    Close();
-                });
-            }
+            WriteCopy(Convert.ToString(Filename));
         }
     }
 }

@@ -1,9 +1,8 @@
 // Stand-in for Microsoft Office: PowerPoint (Microsoft.Office.Interop.PowerPoint), in-process, created with new.
 // A presentation is kept as the bytes of its file. With Visible = msoTrue each open presentation has a window
 // with Save (raises PresentationBeforeSave, then writes the file unless cancelled) and Quit.
-using System;
+using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using Microsoft.Office.Core;
 using Microsoft.Office.StandIn;
 
@@ -25,7 +24,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     /// <summary>
     /// The PowerPoint application.
     /// </summary>
-    public class Application
+    public class Application : IFileApplication
     {
         private Presentations presentations;
         private MsoTriState visible = MsoTriState.msoFalse;
@@ -97,8 +96,19 @@ namespace Microsoft.Office.Interop.PowerPoint
             }
         }
 
-        internal void Save(Presentation pres)
+        bool IFileApplication.Shown
         {
+            get { return visible == MsoTriState.msoTrue; }
+        }
+
+        IList IFileApplication.OpenFiles
+        {
+            get { return presentations.List; }
+        }
+
+        void IFileApplication.Save(FileDocument doc)
+        {
+            Presentation pres = (Presentation)doc;
             bool cancel = false;
             if (PresentationBeforeSave != null)
             {
@@ -138,50 +148,18 @@ namespace Microsoft.Office.Interop.PowerPoint
         /// </summary>
         public Presentation Open(string FileName, MsoTriState ReadOnly = MsoTriState.msoFalse, MsoTriState Untitled = MsoTriState.msoFalse, MsoTriState WithWindow = MsoTriState.msoTrue)
         {
-            Presentation pres = new Presentation(application, Path.GetFullPath(FileName));
-            List.Add(pres);
-            pres.UpdateWindow();
-            return pres;
+            return new Presentation(application, FileName);
         }
     }
 
     /// <summary>
     /// A presentation, kept as the bytes of its file.
     /// </summary>
-    public class Presentation
+    public class Presentation : FileDocument
     {
-        private Application application;
-        private byte[] bytes;
-        private Microsoft.Office.Core.DocumentProperties properties = new Microsoft.Office.Core.DocumentProperties();
-
-        internal StandInWindow Form;
-
         internal Presentation(Application app, string path)
+            : base(app, path)
         {
-            application = app;
-            FullName = path;
-            bytes = File.ReadAllBytes(path);
-        }
-
-        /// <summary>
-        /// Path of the file.
-        /// </summary>
-        public string FullName { get; private set; }
-
-        /// <summary>
-        /// File name.
-        /// </summary>
-        public string Name
-        {
-            get { return Path.GetFileName(FullName); }
-        }
-
-        /// <summary>
-        /// Custom properties (a DocumentProperties).
-        /// </summary>
-        public object CustomDocumentProperties
-        {
-            get { return properties; }
         }
 
         /// <summary>
@@ -189,30 +167,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         /// </summary>
         public void SaveCopyAs(string FileName, PpSaveAsFileType FileFormat, MsoTriState EmbedTrueTypeFonts)
         {
-            File.WriteAllBytes(FileName, bytes);
-        }
-
-        internal void Close()
-        {
-            application.Presentations.List.Remove(this);
-            if (Form != null)
-            {
-                StandInWindow form = Form;
-                Form = null;
-                form.CloseWindow();
-            }
-        }
-
-        internal void UpdateWindow()
-        {
-            if (application.Visible == MsoTriState.msoTrue && Form == null)
-            {
-                Form = StandInWindow.OpenFile(FullName, bytes.Length, delegate { application.Save(this); }, application.Quit, delegate
-                {
-                    Form = null;
-                    Close();
-                });
-            }
+            WriteCopy(FileName);
         }
     }
 }
