@@ -1,10 +1,8 @@
 // Stand-in for Microsoft Office: the plain window that the stand-in Word, Excel and PowerPoint show for
 // each open document when their application is visible (its text with mono's "\n" line ends). All windows
-// live on one UI thread: the calling program's, else one of their own that keeps the process alive until
-// the last window closes.
+// live on the UI thread of the calling program's first open form, else on the calling thread.
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace Microsoft.Office.StandIn
@@ -14,9 +12,7 @@ namespace Microsoft.Office.StandIn
     /// </summary>
     internal class StandInWindow : Form
     {
-        private static Thread uiThread;
         private static Control marshal;
-        private static int openWindows;
 
         private TextBox textBox;
         private FlowLayoutPanel buttons;
@@ -56,7 +52,7 @@ namespace Microsoft.Office.StandIn
 
         /// <summary>
         /// Runs an action on the window thread: the thread of the calling program's first open form, as
-        /// mono's X11 forms are not reliable with two UI threads; without one, a thread of its own.
+        /// mono's X11 forms are not reliable with two UI threads; without one, the calling thread.
         /// </summary>
         private static void Run(MethodInvoker action)
         {
@@ -75,30 +71,9 @@ namespace Microsoft.Office.StandIn
                         }
                     }
                 }
-                if (marshal == null)
-                {
-                    ManualResetEvent ready = new ManualResetEvent(false);
-                    uiThread = new Thread(delegate()
-                    {
-                        // A hidden main form: mono posts ExitThread's quit to it, without one to the first UI thread.
-                        Form hidden = new Form();
-                        hidden.ShowInTaskbar = false;
-                        hidden.Shown += delegate
-                        {
-                            hidden.Hide();
-                            ready.Set();
-                        };
-                        marshal = hidden;
-                        Application.Run(hidden);
-                    });
-                    uiThread.SetApartmentState(ApartmentState.STA);
-                    uiThread.Name = "Office stand-in windows";
-                    uiThread.Start();
-                    ready.WaitOne();
-                }
                 target = marshal;
             }
-            if (target.InvokeRequired)
+            if (target != null && target.InvokeRequired)
             {
                 target.Invoke(action);
             }
@@ -117,16 +92,6 @@ namespace Microsoft.Office.StandIn
             Run(delegate
             {
                 window = new StandInWindow(title, text, editable);
-                openWindows++;
-                window.FormClosed += delegate
-                {
-                    if (--openWindows == 0 && Thread.CurrentThread == uiThread)
-                    {
-                        Application.ExitThread();
-                        uiThread = null;
-                        marshal = null;
-                    }
-                };
                 window.Show();
                 window.textBox.Select(0, 0);
             });
