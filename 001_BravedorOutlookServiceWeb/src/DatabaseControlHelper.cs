@@ -96,6 +96,9 @@ namespace Bravedor.Outlook.Service.Web
                 //check APFWOutlookAddressBooks for the registered one in the last open database
                 using (RegistryKey configKey = apfw.OpenSubKey(@"Software\Bravedor\APFWOutlookAddressBooks"))
                 {
+                    // No address books key: no address book has been set up at all.
+                    if (configKey == null)
+                        throw new ConfigurationServiceNoAddressBooksException();
                     int nDefaultABIndex = 0;
                     object objDefAB = configKey.GetValue("", 0);
                     // 0 means there is no default slot, so lookup goes straight to the fallback

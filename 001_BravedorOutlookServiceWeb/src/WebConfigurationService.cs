@@ -39,9 +39,11 @@ namespace Bravedor.Outlook.Service.Web
             get
             {
                 WebDatabaseInfoService ws = (WebDatabaseInfoService)serviceProvider.GetService(typeof(WebDatabaseInfoService));
-                string host, database, userName, password, url, virtualName;
+                string host = null, database = null, userName = null, password = null, url = null, virtualName = null;
 
+                // Until the key is first written there is nothing stored, as with a missing host.
                 using (RegistryKey configKey = rootKey.OpenSubKey(REGISTRY_KEY))
+                if (configKey != null)
                 {
                     host = (string)configKey.GetValue(HOST_VALUE_KEY);
                     database = (string)configKey.GetValue(DATABASE_VALUE_KEY);

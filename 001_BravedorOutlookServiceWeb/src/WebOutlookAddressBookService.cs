@@ -79,14 +79,17 @@ namespace Bravedor.Outlook.Service.Web
                         // Entries with no host, such as slots blanked by RemoveAddressBook, come
                         // back null and are left out.
                         IDatabaseInfo dbInfo = this.CreateDatabaseInfoFromKeyValues(addressBook, tmp == defaultKey);
+                        addressBook.Close();
                         if (dbInfo != null)
                         {
                             result.Add(dbInfo);
                         }
                     }
+                    apfwRootKey.Close();
                     return result;
                 }
 
+                apfwRootKey.Close();
                 return null;
             }
         }
@@ -110,9 +113,20 @@ namespace Bravedor.Outlook.Service.Web
                 {
                     defaultKey = "1";
                 }
-                // The result is null when the slot is missing or has no host.
+                // The result is null when the address books key or the slot is missing, or the slot
+                // has no host.
+                if (apfwRootKey == null)
+                {
+                    return null;
+                }
                 RegistryKey defaultAddressBook = apfwRootKey.OpenSubKey(defaultKey.ToString());
-                return this.CreateDatabaseInfoFromKeyValues(defaultAddressBook, true);
+                IDatabaseInfo firstAddressBook = this.CreateDatabaseInfoFromKeyValues(defaultAddressBook, true);
+                if (defaultAddressBook != null)
+                {
+                    defaultAddressBook.Close();
+                }
+                apfwRootKey.Close();
+                return firstAddressBook;
             }
         }
 

@@ -91,6 +91,7 @@ namespace Bravedor.Outlook.Service.Web
                     //this really means credentials/url are wrong
                 }
             }
+            client.Dispose();
                         
             return testedPositive;
         }
@@ -129,6 +130,12 @@ namespace Bravedor.Outlook.Service.Web
                 authBundle.Host = host;
                 authBundle.Database = database;
                 authBundle.WebAPIUrl = api_url;
+                RegKey.Close();
+            }
+            else
+            {
+                // No address book to sign in with.
+                authBundle = null;
             }
 
             return authBundle;
@@ -153,8 +160,8 @@ namespace Bravedor.Outlook.Service.Web
             if (webService == null)
             {
                 webService = new APFWHistoryService();
-                SetUrl(webService, url);
             }
+            SetUrl(webService, url);
             return webService;
         }
 
@@ -177,6 +184,8 @@ namespace Bravedor.Outlook.Service.Web
             try
             {
                 WebDatabaseInfo databaseInfo = GetWebDBInfo(idi);//so that user does not have to enter username password whichis set up in control panel > Address Books > web address book
+                if (databaseInfo == null)
+                    throw new ApplicationException(string.Format(WebErrorMessageHandlerService.ErrorMessages.GetMessage(typeof(Shared.AddressBookEntryNotFoundException).ToString()), idi.Host, idi.Database, idi.UserName));
                 id = CreateContact(ref request, databaseInfo, useDupeCheckPref);
             }
             catch (Exception se)

@@ -66,6 +66,7 @@ namespace Bravedor.Tests.Outlook
             {
                 books.SetValue("", 2);
             }
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\Bravedor\OutlookHistoryService\Web");
             IWebConfigurationService config = (IWebConfigurationService)new WebHistoryQueueProvider().GetService(typeof(IConfigurationService));
 
             Assert.Equal("Support", config.Database.Database);
@@ -89,6 +90,9 @@ namespace Bravedor.Tests.Outlook
             Assert.Equal(new[] { true, false, false }, list.ConvertAll(b => b.DefaultDatabase).ToArray());
             Assert.Equal("3Archive.pad", list[2].PadFile);
             Assert.Equal("Sales", books.FirstAddressBook.Database);
+
+            Registry.CurrentUser.DeleteSubKeyTree(WebOutlookAddressBookService.REGISTRY_KEY);
+            Assert.Null(books.FirstAddressBook);
         }
 
         [Fact]
@@ -224,6 +228,9 @@ namespace Bravedor.Tests.Outlook
             Assert.Equal(new[] { "Sales on " + WebProvider.ServerHost + " (default)", "Support on " + WebProvider.ServerHost },
                 control.Items.ConvertAll(i => i.ToString()).ToArray());
             Assert.Same(control.Items[0], control.SelectedItem);
+
+            Registry.CurrentUser.DeleteSubKeyTree(WebOutlookAddressBookService.REGISTRY_KEY);
+            Assert.Throws<ConfigurationServiceNoAddressBooksException>(() => DatabaseControlHelper.LoadControl(control));
         }
 
         /// <summary>
