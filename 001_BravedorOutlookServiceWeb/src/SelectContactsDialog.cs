@@ -505,6 +505,7 @@ namespace Bravedor.Outlook.Service.Web
         {
             this.pagedDataPager1.Enabled = false;
 
+            this.webService.GetContactsCompleted -= new GetContactsCompletedEventHandler(webService_GetContactsCompleted);
             this.webService.GetContactsCompleted += new GetContactsCompletedEventHandler(webService_GetContactsCompleted);
 
             ContactsRequest request = new ContactsRequest();
@@ -534,11 +535,13 @@ namespace Bravedor.Outlook.Service.Web
             // Companies and groups are fetched again with every unfiltered load so the filter
             // lists follow the current database. Each has its own state token, checked like
             // userState.
+            this.webService.GetCompaniesCompleted -= new GetCompaniesCompletedEventHandler(webService_GetCompaniesCompleted);
             this.webService.GetCompaniesCompleted += new GetCompaniesCompletedEventHandler(webService_GetCompaniesCompleted);
             this.companyState = new object();
             CompanyRequest req = new CompanyRequest();
             this.webService.GetCompaniesAsync(req, this.databaseInfo, this.companyState);
 
+            this.webService.GetGroupsCompleted -= new GetGroupsCompletedEventHandler(webService_GetGroupsCompleted);
             this.webService.GetGroupsCompleted += new GetGroupsCompletedEventHandler(webService_GetGroupsCompleted);
             this.groupState = new object();
             GroupRequest greq = new GroupRequest();
@@ -547,6 +550,7 @@ namespace Bravedor.Outlook.Service.Web
 
         void GetContactsFromCompanyBatchAsync(WebRequestBatch batchRequest, Guid companyGuid) {
             this.pagedDataPager1.Enabled = false;
+            this.webService.GetContactsFromCompanyCompleted -= new GetContactsFromCompanyCompletedEventHandler(webService_GetContactsFromCompanyCompleted);
             this.webService.GetContactsFromCompanyCompleted += new GetContactsFromCompanyCompletedEventHandler(webService_GetContactsFromCompanyCompleted);
             ContactsRequest request = new ContactsRequest();
             request.BatchSize = batchRequest.BatchSize;
@@ -565,6 +569,7 @@ namespace Bravedor.Outlook.Service.Web
 
         void GetContactsFromGroupBatchAsync(WebRequestBatch batchRequest, Guid groupGuid) {
             this.pagedDataPager1.Enabled = false;
+            this.webService.GetContactsFromGroupCompleted -= new GetContactsFromGroupCompletedEventHandler(webService_GetContactsFromGroupCompleted);
             this.webService.GetContactsFromGroupCompleted += new GetContactsFromGroupCompletedEventHandler(webService_GetContactsFromGroupCompleted);
             ContactsRequest request = new ContactsRequest();
             request.BatchSize = batchRequest.BatchSize;
@@ -607,9 +612,10 @@ namespace Bravedor.Outlook.Service.Web
 			}
 
             // Each request gets a fresh userState token, and a result is handled only while the
-            // token is set. Cancelling from the loading dialog clears it, and the first handling
+            // token is set and is the one the result carries, so the answer to an earlier request
+            // returns here. Cancelling from the loading dialog clears it, and the first handling
             // of a result clears it, so any later call for the same result returns here.
-            if (this.userState == null)
+            if (this.userState == null || e.UserState != this.userState)
             {
                 Cursor.Current = Cursors.Default;
                 return;
@@ -720,7 +726,7 @@ namespace Bravedor.Outlook.Service.Web
 				return;
 			}
 
-            if (this.userState == null)
+            if (this.userState == null || e.UserState != this.userState)
             {
                 Cursor.Current = Cursors.Default;
                 return;
@@ -793,7 +799,7 @@ namespace Bravedor.Outlook.Service.Web
 				return;
 			}
 
-            if (this.userState == null)
+            if (this.userState == null || e.UserState != this.userState)
             {
                 Cursor.Current = Cursors.Default;
                 return;
@@ -863,7 +869,7 @@ namespace Bravedor.Outlook.Service.Web
                 return;
             }
 
-            if (this.companyState == null) {
+            if (this.companyState == null || e.UserState != this.companyState) {
                 Cursor.Current = Cursors.Default;
                 return;
             }
@@ -918,7 +924,7 @@ namespace Bravedor.Outlook.Service.Web
                 return;
             }
 
-            if (this.groupState == null) {
+            if (this.groupState == null || e.UserState != this.groupState) {
                 Cursor.Current = Cursors.Default;
                 return;
             }
@@ -1198,11 +1204,19 @@ namespace Bravedor.Outlook.Service.Web
 			// CurrentPage should be 0 when the combox is being loaded the first time.
             if (this.pagedDataPager1.CurrentPage > 0)
             {
-                // Also 0 after an empty result; no request is made for page 0. The fetch uses the
-                // current search box text and lookup choice.
-                this.GetBatch(
-                    new WebRequestBatch(this.pagedDataPager1.CurrentPage, 
-					this.BATCH_SIZE, this.lookForTxt.Text, this.GetLookupType()));
+                // Also 0 after an empty result; no request is made for page 0. A chosen company or
+                // group is asked for that page; otherwise the fetch uses the current search box
+                // text and lookup choice.
+                CompanyLiteWeb selectedCompany = this.CompanyOrGroupComboBox.SelectedItem as CompanyLiteWeb;
+                GroupLiteWeb selectedGroup = this.CompanyOrGroupComboBox.SelectedItem as GroupLiteWeb;
+                if (selectedCompany != null)
+                    this.GetContactsFromCompanyBatchAsync(new WebRequestBatch(this.pagedDataPager1.CurrentPage, this.BATCH_SIZE), selectedCompany.Company.ID);
+                else if (selectedGroup != null)
+                    this.GetContactsFromGroupBatchAsync(new WebRequestBatch(this.pagedDataPager1.CurrentPage, this.BATCH_SIZE), selectedGroup.Group.ID);
+                else
+                    this.GetBatch(
+                        new WebRequestBatch(this.pagedDataPager1.CurrentPage, 
+                        this.BATCH_SIZE, this.lookForTxt.Text, this.GetLookupType()));
             }
 		}
 
@@ -1216,7 +1230,6 @@ namespace Bravedor.Outlook.Service.Web
             this.selectBravedorDatabaseControl.Enabled = false;
 
 			WebABDatabaseItem databaseItem = this.selectBravedorDatabaseControl.SelectedItem as WebABDatabaseItem;
-			this.selectedDatabaseItem = databaseItem;
                 
             WebServiceHelper webhelper = new WebServiceHelper(services);
 			// Only a valid item is switched to.
@@ -1249,8 +1262,6 @@ namespace Bravedor.Outlook.Service.Web
                         }
                     }
 
-                    this.databaseInfo = webhelper.GetDBInfoStringEncrypted(dbInfo);
-                    this.wdi = dbInfo;
                     try
                     {
                         if (webhelper.TestLogon(dbInfo) == false)
@@ -1262,9 +1273,17 @@ namespace Bravedor.Outlook.Service.Web
                         MessageBox.Show(this, ax.Message,
                             strings.BRAVEDORShortName, MessageBoxButtons.OK,
                             MessageBoxIcon.Error);
+                        // The dialog stays on the database it was using, and so does the box.
+                        this.selectBravedorDatabaseControl.SelectedIndexChanged -= new EventHandler(selectBravedorDatabaseControl_SelectedIndexChanged);
+                        this.selectBravedorDatabaseControl.SelectedItem = this.wdi;
+                        this.selectBravedorDatabaseControl.SelectedIndexChanged += new EventHandler(selectBravedorDatabaseControl_SelectedIndexChanged);
                         this.selectBravedorDatabaseControl.Enabled = true;
                         return;
                     }
+                    // Switched only once the logon test has passed.
+                    this.selectedDatabaseItem = databaseItem;
+                    this.databaseInfo = webhelper.GetDBInfoStringEncrypted(dbInfo);
+                    this.wdi = dbInfo;
                 }
 
 				// Cached pages and attached contacts belong to the old database, so both are
@@ -1272,9 +1291,9 @@ namespace Bravedor.Outlook.Service.Web
 				this.ClearCache();
 				this.buttonRemoveAll_Click(this, null);
 				this.LoadContacts();
-
-                this.selectBravedorDatabaseControl.Enabled = true;
             }
+
+            this.selectBravedorDatabaseControl.Enabled = true;
         }
 
         private void LoadContacts()
@@ -1454,8 +1473,11 @@ namespace Bravedor.Outlook.Service.Web
 
 					Int32 j;
 					WebRequestBatch wrb;
-					// Get from cache if possible
-					if (cached == true)
+					CompanyLiteWeb selectedCompany = this.CompanyOrGroupComboBox.SelectedItem as CompanyLiteWeb;
+					GroupLiteWeb selectedGroup = this.CompanyOrGroupComboBox.SelectedItem as GroupLiteWeb;
+					// Get from cache if possible; it holds the pages of all contacts, not those of a
+					// chosen company or group.
+					if (cached == true && selectedCompany == null && selectedGroup == null)
 					{
 						for (j = 1; j <= this.pagedDataPager1.TotalPages; j++)
 						{
@@ -1469,7 +1491,8 @@ namespace Bravedor.Outlook.Service.Web
 						WebRequestBatch batchRequest = new WebRequestBatch(1, -1, this.lookForTxt.Text, this.GetLookupType());
 
 						// Built from a batch of page 1 with size -1, so BatchSize is -1 and
-						// StartPostition is 1; the current search and sort are sent.
+						// StartPostition is 1; the current search and sort are sent, to the chosen
+						// company or group if there is one.
 						ContactsRequest request = new ContactsRequest();
 				
 						request.BatchSize = batchRequest.BatchSize;
@@ -1479,7 +1502,9 @@ namespace Bravedor.Outlook.Service.Web
 						request.SortOrder = this.SortOrder;
 						request.SortColumn = this.SortColumn;
 
-						String msg = this.webService.GetContacts(ref request, this.databaseInfo);
+						String msg = selectedCompany != null ? this.webService.GetContactsFromCompany(ref request, this.databaseInfo, selectedCompany.Company.ID.ToString())
+							: selectedGroup != null ? this.webService.GetContactsFromGroup(ref request, this.databaseInfo, selectedGroup.Group.ID.ToString())
+							: this.webService.GetContacts(ref request, this.databaseInfo);
 
 						if (msg != null && msg.Length > 0)
 						{

@@ -105,18 +105,24 @@ namespace Bravedor.Tests.Outlook
                 Assert.True(from.Rows.Count > 0 && from.Rows.Cast<DataGridViewRow>().All(r => Contact(r).LastName == "Clark"));
 
                 WaitFor(() => false, 500);
-                Find<ComboBox>(form, "filterComboBox").SelectedIndex = 1;
-                string company = Find<ComboBox>(form, "CompanyOrGroupComboBox").SelectedItem.ToString();
+                ComboBox filter = Find<ComboBox>(form, "filterComboBox");
+                ComboBox companyOrGroup = Find<ComboBox>(form, "CompanyOrGroupComboBox");
+                filter.SelectedIndex = 1;
+                string company = companyOrGroup.SelectedItem.ToString();
                 WaitFor(() => from.Rows.Count > 0 && from.Rows.Cast<DataGridViewRow>().All(r => Contact(r).Company == company), 0);
-                Guid[] ofCompany = from.Rows.Cast<DataGridViewRow>().Select(r => Contact(r).ID).ToArray();
-                Find<ComboBox>(form, "filterComboBox").SelectedIndex = 2;
-                string group = Find<ComboBox>(form, "CompanyOrGroupComboBox").SelectedItem.ToString();
-                WaitFor(() => from.Rows.Count > 0 && !from.Rows.Cast<DataGridViewRow>().Select(r => Contact(r).ID).SequenceEqual(ofCompany), 0);
-                Assert.Equal("Key Accounts", group);
 
-                from.Rows[0].Selected = true;
-                Find<Button>(form, "buttonAddSelected").PerformClick();
-                Assert.Equal(2, attach.Rows.Count);
+                // groups, and at once the second one (23 contacts): only the answer asked for last is shown
+                filter.SelectedIndex = 2;
+                companyOrGroup.SelectedIndex = 1;
+                Assert.Equal("Newsletter", companyOrGroup.SelectedItem.ToString());
+                WaitFor(() => from.Rows.Count == 20 && pager.TotalPages == 2, 0);
+                Guid[] firstPage = from.Rows.Cast<DataGridViewRow>().Select(r => Contact(r).ID).ToArray();
+                pager.CurrentPage = 2;
+                WaitFor(() => from.Rows.Count == 3 && !firstPage.Contains(Contact(from.Rows[0]).ID), 0);
+
+                Find<TextBox>(form, "lookForTxt").Text = "";
+                Find<Button>(form, "buttonAddAll").PerformClick();
+                Assert.Equal(23, attach.Rows.Count);
                 Find<CheckBox>(form, "privateCheckBox").Checked = true;
                 Find<Button>(form, "btnOK").PerformClick();
                 return true;
@@ -241,11 +247,27 @@ namespace Bravedor.Tests.Outlook
                     SelectBravedorDatabaseControl box = Find<SelectBravedorDatabaseControl>(form, "selectBravedorDatabaseControl");
                     form.BeginInvoke(new MethodInvoker(() => box.SelectedItem = box.Items[1]));
                 }
-                if (ticks < 6)
+                SelectBravedorDatabaseControl databases = Find<SelectBravedorDatabaseControl>(form, "selectBravedorDatabaseControl");
+                if (ticks == 6)
+                {
+                    // the picker stays on Sales: its next page comes from there
+                    Assert.Equal(first, Contact(from.Rows[0]).ID);
+                    Assert.Equal("Sales", databases.SelectedItem.Database);
+                    form.BeginInvoke(new MethodInvoker(() => Find<PagedDataPager>(form, "pagedDataPager1").CurrentPage = 2));
+                }
+                if (ticks == 9)
+                {
+                    // without the first address book there is nobody to sign in with: refused too
+                    Assert.NotEqual(first, Contact(from.Rows[0]).ID);
+                    Registry.CurrentUser.DeleteSubKeyTree(WebOutlookAddressBookService.REGISTRY_KEY + "\\1");
+                    form.BeginInvoke(new MethodInvoker(() => databases.SelectedItem = databases.Items[1]));
+                }
+                if (ticks < 14)
                 {
                     return false;
                 }
-                Assert.Equal(first, Contact(from.Rows[0]).ID);
+                databases.SelectedItem = null;
+                Assert.True(databases.Enabled);
                 Find<Button>(form, "btnCancel").PerformClick();
                 return true;
             });
@@ -253,7 +275,8 @@ namespace Bravedor.Tests.Outlook
             Assert.Null(Recorder(provider).SelectContactsRecord(null, info));
 
             Assert.Null(failure());
-            Assert.Equal(new[] { "The server refused the user name or password of the address book." }, messages);
+            string refused = "The server refused the user name or password of the address book.";
+            Assert.Equal(new[] { refused, refused }, messages);
         }
 
         /// <summary>
