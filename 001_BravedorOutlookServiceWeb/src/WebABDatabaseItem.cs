@@ -83,7 +83,8 @@ namespace Bravedor.Outlook.Service.Web
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Items are equal by their registry index, so they hash by it.
+            return this.index;
         }
     }
 }

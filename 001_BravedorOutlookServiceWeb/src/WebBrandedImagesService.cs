@@ -38,6 +38,7 @@ namespace Bravedor.Outlook.Service.Web
                         return null;
                     }
                     icon = new Icon(iconStream);
+                    iconStream.Close();
                 }
                 catch(Win32Exception)
                 {
@@ -97,6 +98,7 @@ namespace Bravedor.Outlook.Service.Web
                             size = 100;
                             break;
                     }                                             
+                    iconStream.Close();
                 }
                 else
                 {

@@ -126,12 +126,11 @@ namespace Bravedor.Outlook.Service.Web
         /// <returns></returns>
         public string AltToString()
         {
-            // The format strings are the reverse of ToString. The default database gets
-            // WebDBInfoFormat here but WebDBInfoFormatDefault there.
+            // The default database is marked as such, as in ToString.
             if (this.DefaultDatabase)
-                return string.Format(strings.WebDBInfoFormat, Url, Database);
-            else
                 return string.Format(strings.WebDBInfoFormatDefault, Url, Database);
+            else
+                return string.Format(strings.WebDBInfoFormat, Url, Database);
         }
 
         /// <summary>
@@ -185,10 +184,8 @@ namespace Bravedor.Outlook.Service.Web
 
         public override int GetHashCode()
         {
-            // This hash uses the raw, case-sensitive strings, while Equals ignores case. Two
-            // instances that differ only in the case of the host can be equal yet hash
-            // differently, so this type is a poor fit as a dictionary or set key.
-            return this.databaseHost.GetHashCode() ^ this.databaseName.GetHashCode() ^ this.userName.GetHashCode() ^ this.password.GetHashCode() ^ this.url.GetHashCode();
+            // Case is ignored where Equals ignores it, so equal instances hash alike.
+            return this.databaseHost.ToLower().GetHashCode() ^ this.databaseName.ToLower().GetHashCode() ^ this.userName.ToLower().GetHashCode() ^ this.password.GetHashCode() ^ this.url.ToLower().GetHashCode();
         }
 
         public string PadFile

@@ -362,9 +362,10 @@ namespace Bravedor.Outlook.Service.Web
                 filename.Length > 0 &&
                 File.Exists(filename))
             {                
+                FileStream fs = null;
                 try
                 {
-                    FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                    fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
 
                     Security securityHelper;
                     DebugHelper.InitDebugSession(out securityHelper);
@@ -383,6 +384,12 @@ namespace Bravedor.Outlook.Service.Web
                 catch (Exception)
                 {
                     // If we wind up here we should just allow it to continue processing and we'll use the default meta data.
+                }
+                finally
+                {
+                    // Closed on failure too, so the message file can be deleted after the send.
+                    if (fs != null)
+                        fs.Close();
                 }
             }
 
@@ -446,13 +453,12 @@ namespace Bravedor.Outlook.Service.Web
         /// <summary>
         /// Shows the contact picker, seeded with the first sender, then writes a history XML for
         /// the chosen contacts and records it. It returns the service answer, or null when nothing
-        /// is chosen or any step fails. A failure in the inner block is shown to the user in a
-        /// message box; other failures return null without a message.
+        /// is chosen or any step fails. A failure is shown to the user in a message box.
         /// </summary>
         private string AttachToSelectedContacts(IWin32Window parent, IEmailHistoryInfo historyInfo, bool startWithNewContact)
         {
             // GetTempFileName creates an empty file on disk right away; Record deletes it after a
-            // send, but when no contact is chosen it stays on disk.
+            // send, and it is deleted below when nothing is sent.
             string tempHistoryFileName = Path.GetTempFileName();
             try
             {
@@ -559,9 +565,15 @@ namespace Bravedor.Outlook.Service.Web
                     return null;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                MessageBox.Show(e.Message);
                 return null;
+            }
+            finally
+            {
+                if (File.Exists(tempHistoryFileName))
+                    File.Delete(tempHistoryFileName);
             }
         }
 

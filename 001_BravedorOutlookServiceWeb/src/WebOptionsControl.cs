@@ -77,7 +77,9 @@ namespace Bravedor.Outlook.Service.Web
         {
             if (this.HasDatabaseChanged().Equals(true))
             {
-                this.configService.Database = (IDatabaseInfo)this.historyDBCombo.SelectedItem;
+                // The baseline takes the stored database too, so the next HasChanges sees no
+                // difference.
+                this.configService.Database = this.configuredDB = (IDatabaseInfo)this.historyDBCombo.SelectedItem;
             }
 
             if (this.HasFormatOptionChanged().Equals(true))
@@ -204,7 +206,7 @@ namespace Bravedor.Outlook.Service.Web
 						break;
 					}
 				}
-				if (index < this.historyDBCombo.Items.Count)
+				if (index > -1 && index < this.historyDBCombo.Items.Count)
 				{
 					this.historyDBCombo.SelectedIndex = index;
 				}
