@@ -102,17 +102,17 @@ namespace BRAVEDORMailMerger
         {
             string result = string.Empty;
 
-            HttpClient httpClient = CreateHttpClient(true);
-            var request = new HttpRequestMessage()
-            {
-                RequestUri = new Uri(MailMergeApp.WebAPIUrl + "/authorize"),
-                Method = HttpMethod.Get
-            };
-            var handler = new bravedor.web.api.AuthenticationTokenHandler(apiConfiguration);
-            httpClient.DefaultRequestHeaders.Add("ApiKey", handler.GetApiKey(request.RequestUri));
-            httpClient.DefaultRequestHeaders.Add("ClientID", "OUTLK");
             try
             {
+                HttpClient httpClient = CreateHttpClient(true);
+                var request = new HttpRequestMessage()
+                {
+                    RequestUri = new Uri(MailMergeApp.WebAPIUrl + "/authorize"),
+                    Method = HttpMethod.Get
+                };
+                var handler = new bravedor.web.api.AuthenticationTokenHandler(apiConfiguration);
+                httpClient.DefaultRequestHeaders.Add("ApiKey", handler.GetApiKey(request.RequestUri));
+                httpClient.DefaultRequestHeaders.Add("ClientID", "OUTLK");
                 httpClient.SendAsync(request).ContinueWith((taskwithmessage) =>
                 {
                     var response = taskwithmessage.Result;

@@ -4,7 +4,10 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
+using Bravedor.Outlook.Service.Web;
+using Bravedor.Tests.Outlook;
 using BRAVEDORMailMerger;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Bravedor.Tests.MailMerger
@@ -235,6 +238,26 @@ namespace Bravedor.Tests.MailMerger
             string token = (string)MailMergeApp.apiClient.Configuration.BearerToken;
             Assert.False(string.IsNullOrEmpty(token));
             Assert.NotEqual("BEARER_TOKEN_PLACEHOLDER", token);
+        }
+
+        [Fact]
+        public void M12_StartWithoutAddressBooksRunsWithoutAToken()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(WebOutlookAddressBookService.REGISTRY_KEY, false);
+            try
+            {
+                // the program's start, as on a machine without the address book settings
+                typeof(MailMergeApp).TypeInitializer.Invoke(null, null);
+                run.Run(Path.Combine(run.Folder, "none.amm"));
+
+                Assert.Equal(new[] { Strings.MissingFile }, run.Messages);
+                Assert.Equal(string.Empty, MailMergeApp.apiClient.Configuration.BearerToken);
+            }
+            finally
+            {
+                WebProvider.Reset("Sales");
+                typeof(MailMergeApp).TypeInitializer.Invoke(null, null);
+            }
         }
 
         /// <summary>
