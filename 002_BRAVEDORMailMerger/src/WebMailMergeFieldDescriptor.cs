@@ -111,7 +111,11 @@ namespace BRAVEDORMailMerger
                                         Marshal.Copy(oldPointer, byteValues, 0, length);
 
                                         Bitmap newBitMap = new Bitmap(picture.Width, picture.Height, picture.PixelFormat);
-                                        BitmapData newData = newBitMap.LockBits(new System.Drawing.Rectangle(0, 0, newBitMap.Width, newBitMap.Height), ImageLockMode.ReadOnly, newBitMap.PixelFormat);
+                                        if ((picture.PixelFormat & PixelFormat.Indexed) != 0)
+                                        {
+                                            newBitMap.Palette = picture.Palette;
+                                        }
+                                        BitmapData newData = newBitMap.LockBits(new System.Drawing.Rectangle(0, 0, newBitMap.Width, newBitMap.Height), ImageLockMode.WriteOnly, newBitMap.PixelFormat);
                                         IntPtr newPointer = newData.Scan0;
                                         Marshal.Copy(byteValues, 0, newPointer, byteValues.Length);
                                         newBitMap.UnlockBits(newData);

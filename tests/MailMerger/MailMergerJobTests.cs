@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -56,6 +58,31 @@ namespace Bravedor.Tests.MailMerger
             Assert.Contains("Dear Ben Hughes from Alice Miller", text);
             Assert.Contains("Dear Chloe Owens from Alice Miller", text);
             Assert.Empty(run.Messages);
+        }
+
+        [Fact]
+        public void M2_SaveMergePlacesEachContactsPicture()
+        {
+            File.WriteAllText(Path.Combine(run.Folder, "photo.doc"), "Photo { PICTURE p1 }\n[PICTURES]\np1=[ACTPICTUREFIELD]TBL_CONTACT.PHOTO|\n");
+            string amm = run.Amm("Save", "<Template>" + Path.Combine(run.Folder, "photo.doc") + "</Template>", false);
+            File.WriteAllText(amm, File.ReadAllText(amm).Replace("</Fields>", "<Field Name=\"TBL_CONTACT.PHOTO\" Type=\"Image\" /></Fields>")
+                .Replace(">Anna Adams</Field>", ">Anna Adams</Field>" + Photo(ImageFormat.Png))
+                .Replace(">Ben Hughes</Field>", ">Ben Hughes</Field>" + Photo(ImageFormat.Gif)));
+            run.Run(amm,
+                () => MergerRun.Window("Document1.doc") != null,
+                () => MergerRun.Click("Quit"));
+
+            string[] pictures = File.ReadAllText(Path.Combine(run.Folder, "Document1.doc")).Split('\n')
+                .SkipWhile(l => l != "[PICTURES]").Skip(1).Where(l => l.Length > 0).ToArray();
+            Assert.Equal(2, pictures.Length);
+            foreach (string line in pictures)
+            {
+                using (Bitmap picture = new Bitmap(new MemoryStream(Convert.FromBase64String(line.Substring(line.LastIndexOf('|') + 1)))))
+                {
+                    Color color = picture.GetPixel(1, 1);
+                    Assert.True(color.R > 200 && color.G < 60 && color.B < 60, color.ToString());
+                }
+            }
         }
 
         [Fact]
@@ -277,6 +304,23 @@ namespace Bravedor.Tests.MailMerger
                 box.AppendText(" edited");
             }
             return box != null;
+        }
+
+        /// <summary>
+        /// A photo field of a red picture (a 24-bit PNG, or a GIF with its palette).
+        /// </summary>
+        private static string Photo(ImageFormat format)
+        {
+            using (Bitmap bitmap = new Bitmap(4, 4, PixelFormat.Format24bppRgb))
+            using (MemoryStream file = new MemoryStream())
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    g.Clear(Color.Red);
+                }
+                bitmap.Save(file, format);
+                return "<Field Name=\"TBL_CONTACT.PHOTO\">" + Convert.ToBase64String(file.ToArray()) + "</Field>";
+            }
         }
 
         /// <summary>
