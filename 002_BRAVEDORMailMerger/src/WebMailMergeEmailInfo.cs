@@ -279,8 +279,13 @@ namespace BRAVEDORMailMerger
                         foreach(Match m in rx.Matches(messageText))
                         {
                             string path = m.Groups[2].Value;
+                            // a web address or an absolute path stays as it is
+                            if (path.IndexOf(':') >= 0 || Path.IsPathRooted(path))
+                            {
+                                continue;
+                            }
                             string imagePath = Path.GetFullPath(tempRoot + path);
-                            if (!imagePath.StartsWith(tempRoot, StringComparison.OrdinalIgnoreCase))
+                            if (!imagePath.StartsWith(tempRoot, StringComparison.OrdinalIgnoreCase) || imgReplace.ContainsKey(path))
                             {
                                 continue;
                             }
@@ -303,7 +308,11 @@ namespace BRAVEDORMailMerger
                             alternate.LinkedResources.Add(resource);
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception)
+                    {
+                        // the body goes without its linked images
+                        alternate = AlternateView.CreateAlternateViewFromString(messageText, null, "text/html");
+                    }
 
                     message.AlternateViews.Add(alternate);
                     message.IsBodyHtml = true;

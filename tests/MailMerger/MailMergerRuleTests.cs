@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Mail;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using System.Xml;
 using Bravedor.Framework.MailMerge;
 using BRAVEDORMailMerger;
@@ -51,12 +52,17 @@ namespace Bravedor.Tests.MailMerger
                 ContactDataList contacts = Read("<AMM Version=\"1\"><Output>Email</Output>" + Contacts + "</AMM>").Contacts;
                 WebMailMergeEmailInfo info = new WebMailMergeEmailInfo(OutputType.Email, contacts, "t.doc", doc.DocumentElement);
 
-                info.SendMail(contacts[0], "<p><img src=\"" + folder + "/a.png\">\r\n<img src=\"../../etc/b.png\"></p>", null);
+                info.SendMail(contacts[0], "<p><img src=\"" + folder + "/a.png\">\r\n<img src=\"../../etc/b.png\"> <img src=\"" + folder +
+                    "/a.png\"> <img src=\"http://example.com/logo.png\"> <img src=\"/srv/logo.png\"></p>", null);
+                Assert.True(Task.Run(() => info.SendMail(contacts[0], "<p>Bye <img src=\"" + folder + "/gone.png\"></p>", null)).Wait(20000));
 
                 string mail = smtp.Mails[0].Replace("=\n", string.Empty).Replace("=3D", "=");
                 Assert.Contains("<img src=\"cid:", mail);
+                Assert.DoesNotContain(folder + "/a.png", mail);
                 Assert.Contains("<img src=\"../../etc/b.png\">", mail);
+                Assert.Contains("<img src=\"http://example.com/logo.png\"> <img src=\"/srv/logo.png\">", mail);
                 Assert.Single(Regex.Matches(mail, "content-id:", RegexOptions.IgnoreCase));
+                Assert.Contains("Bye", smtp.Mails[1]);
             }
             Directory.Delete(Path.Combine(Path.GetTempPath(), folder), true);
         }
