@@ -399,6 +399,7 @@ namespace BRAVEDORMailMerger
                                 MailMergeApp.LogThis(string.Format("SendMail_FailedCreatingEML_For_History{0}", es.Message));
                             }
                         }
+                        client.Dispose();
                     }
                     catch (SmtpFailedRecipientsException sfrException)
                     {
@@ -418,6 +419,7 @@ namespace BRAVEDORMailMerger
                         MailMergeApp.LogThis(string.Format("SendMail_Failed_{0}", ex.Message));
                         MailMergeApp.LogThis(string.Format("SendMail_Failed_{0}", ex.ToString()));
                     }
+                    message.Dispose();
                 }
                 catch (Exception ex)
                 {
