@@ -1062,6 +1062,7 @@ namespace BRAVEDORMailMerger
                 File.Copy(clientFilename, tempFile1, overwrite: true);
 
                 byte[] serverTemplate = File.ReadAllBytes(tempFile1);
+                File.Delete(tempFile1);
 
                 try
                 {
@@ -1094,16 +1095,19 @@ namespace BRAVEDORMailMerger
 
                     bool ok = result.Result.IsSuccessStatusCode;
                     Trace.WriteEvent(@"MailMerger Called Web API to save a document. Status was: " + result.Result.StatusCode.ToString(), EventLogEntryType.Information, TraceCategory.SHL_COMPONENT, 52577, "");
+                    result.Result.EnsureSuccessStatusCode();
 
                 }
                 catch (Exception exp)
                 {
                     Trace.WriteEvent(@"MailMerger SaveDocument threw an exception: " + exp.Message, EventLogEntryType.Error, TraceCategory.SHL_COMPONENT, 5150, "");
+                    throw;
                 }
             }
             catch (Exception exp)
             {
                 Trace.WriteEvent(@"MailMerger SaveDocument threw an exception: " + exp.Message, EventLogEntryType.Error, TraceCategory.SHL_COMPONENT, 5151, "");
+                throw;
             }
         }
 

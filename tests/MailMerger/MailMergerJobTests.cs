@@ -173,6 +173,29 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
+        public void M7_RejectedUploadShowsItsError()
+        {
+            string token = (string)MailMergeApp.apiClient.Configuration.BearerToken;
+            // the Web API no longer takes the token of the start
+            MailMergeApp.apiClient.Configuration.BearerToken = "expired";
+            try
+            {
+                run.Run(run.Amm("EditTemplate", letter + "<SaveFilename>/Templates/letter.doc</SaveFilename>", false),
+                    () => Edit("letter.doc") && MergerRun.Click("Save"),
+                    () => Answer(DialogResult.Yes, "Rejected"),
+                    () => run.Messages.Count > 0,
+                    () => MergerRun.Click("Quit"));
+            }
+            finally
+            {
+                MailMergeApp.apiClient.Configuration.BearerToken = token;
+            }
+
+            Assert.Null(MergerRun.Uploaded("Rejected.doc"));
+            Assert.Contains("401", Assert.Single(run.Messages));
+        }
+
+        [Fact]
         public void M8_SavedSpreadsheetAttachmentIsUploadedWithoutAskingAndTheProgramEndsWithExcel()
         {
             string content = "Budget " + Guid.NewGuid();
