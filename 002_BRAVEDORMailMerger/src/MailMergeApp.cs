@@ -167,6 +167,7 @@ namespace BRAVEDORMailMerger
                 authBundle.Host = Host;
                 authBundle.Database = Database;
                 authBundle.WebAPIUrl = MailMergeApp.WebAPIUrl;
+                outlookRk.Close();
             }
 
             RegistryKey historyRk = Registry.CurrentUser.OpenSubKey(@"Software\BRAVEDOR\OutlookHistoryService\Web");
@@ -180,6 +181,7 @@ namespace BRAVEDORMailMerger
 
                 authBundle.DefaultRecordHistoryType = HistoryType;
                 authBundle.HistoryFormatOption = HistoryFormatOptions;
+                historyRk.Close();
             }
 
             return authBundle;
