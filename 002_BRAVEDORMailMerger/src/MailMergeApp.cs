@@ -602,8 +602,10 @@ namespace BRAVEDORMailMerger
                 saving.ShowDialog(new ExternalWindow((IntPtr)powerPointApp.HWND));
                 this.saving = false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
+                this.saving = false;
             }
         }
 
@@ -618,8 +620,9 @@ namespace BRAVEDORMailMerger
                     saving.ShowDialog(new ExternalWindow((IntPtr)excelApp.Hwnd));
                     Wb.Saved = true;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message);
                 }
                 this.saving = false;
                 Cancel = true;
@@ -819,7 +822,10 @@ namespace BRAVEDORMailMerger
                     ref one, ref filename, ref pages, ref collate, ref flag, ref oMissing, ref oMissing, ref zero, ref zero,
                 ref zero, ref zero);
             }
-            catch (Exception){}
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         private void SetDocProp(object docProps)
