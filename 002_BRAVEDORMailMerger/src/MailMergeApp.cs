@@ -868,6 +868,7 @@ namespace BRAVEDORMailMerger
         protected MSO.CommandBarPopup GetMenu(MSO.CommandBar menuBar, string caption)
         {
             MSO.CommandBarPopup menu = (MSO.CommandBarPopup)menuBar.FindControl(MSO.MsoControlType.msoControlPopup, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+            int index = 0;
 
             while(menu != null)
             {
@@ -875,7 +876,12 @@ namespace BRAVEDORMailMerger
                 {
                     break;
                 }
-                menu = (MSO.CommandBarPopup)menuBar.FindControl(MSO.MsoControlType.msoControlPopup, Type.Missing, Type.Missing, Type.Missing, false);
+                // FindControl finds the first pop-up only: go on through the bar's controls
+                menu = null;
+                while (menu == null && ++index <= menuBar.Controls.Count)
+                {
+                    menu = menuBar.Controls[index] as MSO.CommandBarPopup;
+                }
             }
             return menu;
         }
