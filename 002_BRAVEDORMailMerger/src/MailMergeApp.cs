@@ -1003,12 +1003,14 @@ namespace BRAVEDORMailMerger
             {
                 retVal = new Font(PictureFont, fontSize);
                 drawSize = g.MeasureString(printString, retVal);
+                retVal.Dispose();
                 if (drawSize.Width > PictureWidth || drawSize.Height > PictureHeight)
                 {
                     fontFound = true;
                     fontSize -= 0.5f;
                     retVal = new Font(PictureFont, fontSize);
                     drawSize = g.MeasureString(printString, retVal);
+                    retVal.Dispose();
                 }
                 else
                 {
@@ -1040,6 +1042,9 @@ namespace BRAVEDORMailMerger
             float locy = (PictureHeight * 0.5f) - (drawSize.Height * 0.5f);
             g.DrawString(printString, printFont, Brushes.Black, locx, locy);
             bmp.Save(filePath);
+            printFont.Dispose();
+            g.Dispose();
+            bmp.Dispose();
             WORD.Range currentPos = doc.Application.Selection.Range;
             object linkToFile = false, saveWithDoc = true, missing = System.Reflection.Missing.Value;
             WORD.InlineShape inShape = currentPos.InlineShapes.AddPicture(filePath, ref linkToFile, ref saveWithDoc, ref missing);
