@@ -43,14 +43,16 @@ namespace Bravedor.Outlook.Service.Web
 
                 // Until the key is first written there is nothing stored, as with a missing host.
                 using (RegistryKey configKey = rootKey.OpenSubKey(REGISTRY_KEY))
-                if (configKey != null)
                 {
-                    host = (string)configKey.GetValue(HOST_VALUE_KEY);
-                    database = (string)configKey.GetValue(DATABASE_VALUE_KEY);
-                    userName = (string)configKey.GetValue(USER_VALUE_KEY);
-                    password = (string)configKey.GetValue(PASSWORD_VALUE_KEY);
-                    url = (string)configKey.GetValue(DATABASE_URL_VALUE_KEY);
-                    virtualName = (string)configKey.GetValue(DATABASE_VIRTUAL_VALUE_KEY);
+                    if (configKey != null)
+                    {
+                        host = (string)configKey.GetValue(HOST_VALUE_KEY);
+                        database = (string)configKey.GetValue(DATABASE_VALUE_KEY);
+                        userName = (string)configKey.GetValue(USER_VALUE_KEY);
+                        password = (string)configKey.GetValue(PASSWORD_VALUE_KEY);
+                        url = (string)configKey.GetValue(DATABASE_URL_VALUE_KEY);
+                        virtualName = (string)configKey.GetValue(DATABASE_VIRTUAL_VALUE_KEY);
+                    }
                 }
 
                 // A missing host value means no web connection has been saved under this key yet.
