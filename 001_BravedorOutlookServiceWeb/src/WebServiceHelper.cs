@@ -227,16 +227,16 @@ namespace Bravedor.Outlook.Service.Web
             ILoggingService loggingService = (ILoggingService)services.GetService(typeof(ILoggingService));
             if (loggingService != null)
             {
-                IConfigDebug actionAction = null;
+                IConfigDebug configDebug = null;
                 try
                 {
-                    actionAction = (IConfigDebug)services.GetService(typeof(IConfigurationService));
+                    configDebug = (IConfigDebug)services.GetService(typeof(IConfigurationService));
                 }
                 catch
                 {
                 }
                 string message = se.Message;
-                if (actionAction != null && actionAction.IsDebug.Equals(true))
+                if (configDebug != null && configDebug.IsDebug.Equals(true))
                 {
                     message = se.ToString();
                 }

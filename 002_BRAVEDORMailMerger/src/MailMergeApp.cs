@@ -88,11 +88,11 @@ namespace BRAVEDORMailMerger
         public static CancellationToken cancellationToken;
 
         public static string WebAPIUrl;
-        private static string fall2019 = "BEARER_TOKEN_PLACEHOLDER";
+        private static string defaultBearerToken = "BEARER_TOKEN_PLACEHOLDER";
         static MailMergeApp()
         {
             apiConfiguration = new bravedor.web.api.BravedorWebApiConfiguration();
-            apiConfiguration.BearerToken = fall2019;
+            apiConfiguration.BearerToken = defaultBearerToken;
             apiClient = new bravedor.web.api.ApiClient(apiConfiguration);
             cancellationToken = new CancellationToken(false);
             apiClient.Configuration.BearerToken = GetBearerToken();
@@ -144,22 +144,22 @@ namespace BRAVEDORMailMerger
             RegistryKey outlookRk = Registry.CurrentUser.OpenSubKey(@"Software\BRAVEDOR\APFWOutlookAddressBooks\1");
             if (outlookRk != null)
             {
-                var tempUser = outlookRk.GetValue("user");
-                var User = tempUser != null ? tempUser.ToString() : string.Empty;
+                var temp = outlookRk.GetValue("user");
+                var User = temp != null ? temp.ToString() : string.Empty;
 
-                tempUser = outlookRk.GetValue("password");
-                string Password = tempUser != null ? tempUser.ToString() : string.Empty;
+                temp = outlookRk.GetValue("password");
+                string Password = temp != null ? temp.ToString() : string.Empty;
                 //now we decrypt it.
                 Password = Decrypt(Password);
 
-                tempUser = outlookRk.GetValue("host");
-                string Host = tempUser != null ? tempUser.ToString() : string.Empty;
+                temp = outlookRk.GetValue("host");
+                string Host = temp != null ? temp.ToString() : string.Empty;
 
-                tempUser = outlookRk.GetValue("database");
-                string Database = tempUser != null ? tempUser.ToString() : string.Empty;
+                temp = outlookRk.GetValue("database");
+                string Database = temp != null ? temp.ToString() : string.Empty;
 
-                tempUser = outlookRk.GetValue("WebAPIURL");
-                MailMergeApp.WebAPIUrl = tempUser != null ? tempUser.ToString() : string.Empty;
+                temp = outlookRk.GetValue("WebAPIURL");
+                MailMergeApp.WebAPIUrl = temp != null ? temp.ToString() : string.Empty;
                 MailMergeApp.WebAPIUrl = MailMergeApp.WebAPIUrl.TrimEnd(new char[] { '/' });
 
                 authBundle.User = User;
@@ -258,10 +258,10 @@ namespace BRAVEDORMailMerger
                 RegistryKey key = Registry.LocalMachine.OpenSubKey(regKey);
                 if (key != null)
                 {
-                    object val0 = key.GetValue("Culture");
-                    if (val0 != null)
+                    object value = key.GetValue("Culture");
+                    if (value != null)
                     {
-                        string keyValue = val0.ToString();
+                        string keyValue = value.ToString();
                         LogThis(string.Format("MailMergeApp_FetchedLocaleIs_{0}", keyValue));
                         // we need to match input to regex of form dd-dd
                         if (keyValue.Length == 5 && keyValue[2] == '-')
@@ -1077,22 +1077,22 @@ namespace BRAVEDORMailMerger
             try
             {
                 // copy the file to a temp location first, then read it into memory only once.
-                string tempFile1 = Path.GetTempFileName();
-                File.Copy(clientFilename, tempFile1, overwrite: true);
+                string tempFile = Path.GetTempFileName();
+                File.Copy(clientFilename, tempFile, overwrite: true);
 
-                byte[] serverTemplate = File.ReadAllBytes(tempFile1);
-                File.Delete(tempFile1);
+                byte[] serverTemplate = File.ReadAllBytes(tempFile);
+                File.Delete(tempFile);
 
                 try
                 {
-                    string rpt = @"multipart/form-data";
+                    string mediaType = @"multipart/form-data";
 
                     var form = new MultipartFormDataContent();
                     var fileContent = new ByteArrayContent(serverTemplate);
-                    var hdrValue0 = new ContentDispositionHeaderValue("file");
-                    hdrValue0.FileName = serverFilename;
-                    fileContent.Headers.ContentDisposition = hdrValue0;
-                    fileContent.Headers.ContentType = new MediaTypeHeaderValue(rpt);
+                    var contentDisposition = new ContentDispositionHeaderValue("file");
+                    contentDisposition.FileName = serverFilename;
+                    fileContent.Headers.ContentDisposition = contentDisposition;
+                    fileContent.Headers.ContentType = new MediaTypeHeaderValue(mediaType);
                     form.Add(fileContent);
 
                     string url = MailMergeApp.apiConfiguration.BASE_URL + "/api/templates";
@@ -1103,7 +1103,7 @@ namespace BRAVEDORMailMerger
                         dynamic authBundle = MailMergeApp.GetAuthBundle();
                         if (authBundle != null)
                         {
-                            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(rpt));
+                            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(mediaType));
                             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)MailMergeApp.apiClient.Configuration.BearerToken);
                             httpClient.DefaultRequestHeaders.Add("Bravedor-Database-Name", authBundle.Database);
                             httpClient.DefaultRequestHeaders.Add("Bravedor-Server-Name", authBundle.Host);
