@@ -16,7 +16,7 @@ namespace Bravedor.Tests.MailMerger
 {
     /// <summary>
     /// The mail merger's jobs, each from its AMM file as the program runs it, on the Office stand-in, the stand-in
-    /// server and an SMTP server (M6, a new document, needs Word created from its CLSID: not under mono).
+    /// server and an SMTP server (a new document needs Word created from its CLSID: not under mono).
     /// </summary>
     [Collection("Web provider")]
     public class MailMergerJobTests : IDisposable
@@ -35,7 +35,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M1_MissingFileShowsItsMessageAndEnds()
+        public void MissingFileShowsItsMessageAndEnds()
         {
             run.Run(Path.Combine(run.Folder, "none.amm"));
 
@@ -43,7 +43,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M2_SaveMergeLeavesTheMergedDocumentOpenWithTheSaveHook()
+        public void SaveMergeLeavesTheMergedDocumentOpenWithTheSaveHook()
         {
             string amm = run.Amm("Save", letter, false);
             string text = null;
@@ -61,7 +61,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M2_SaveMergePlacesEachContactsPicture()
+        public void SaveMergePlacesEachContactsPicture()
         {
             File.WriteAllText(Path.Combine(run.Folder, "photo.doc"), "Photo { PICTURE p1 }\n[PICTURES]\np1=[ACTPICTUREFIELD]TBL_CONTACT.PHOTO|\n");
             string amm = run.Amm("Save", "<Template>" + Path.Combine(run.Folder, "photo.doc") + "</Template>", false);
@@ -86,7 +86,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M2_CancelStopsTheMergeAndLeavesWhatWasMergedOpen()
+        public void CancelStopsTheMergeAndLeavesWhatWasMergedOpen()
         {
             string amm = run.Amm("Save", letter, false);
             File.WriteAllText(amm, File.ReadAllText(amm).Replace("</Contacts>", string.Concat(Enumerable.Range(1, 2000)
@@ -112,7 +112,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M3_EmailMergeSendsOneMailPerAddressAndRecordsHistory()
+        public void EmailMergeSendsOneMailPerAddressAndRecordsHistory()
         {
             using (SmtpSink smtp = new SmtpSink())
             {
@@ -129,7 +129,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M4_PrinterMergePrintsEachContactAndRecordsHistory()
+        public void PrinterMergePrintsEachContactAndRecordsHistory()
         {
             run.Run(run.Amm("Printer", letter, true));
 
@@ -140,7 +140,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M5_QuoteMergeAddsTheQuoteAndTellsTheAddInItsRegarding()
+        public void QuoteMergeAddsTheQuoteAndTellsTheAddInItsRegarding()
         {
             string quote = Path.Combine(run.Folder, "quote.doc");
             File.WriteAllText(quote, "Quote { DOCVARIABLE BRAVEDOR:QuoteNumber }\n{ DOCVARIABLE BRAVEDOR:QuoteProducts }\n" +
@@ -160,7 +160,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M7_EditedTemplateIsUploadedUnderTheNameAsked()
+        public void EditedTemplateIsUploadedUnderTheNameAsked()
         {
             string name = "Letter " + Guid.NewGuid().ToString("N");
             run.Run(run.Amm("EditTemplate", letter + "<SaveFilename>/Templates/letter.doc</SaveFilename>", false),
@@ -173,7 +173,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M7_RejectedUploadShowsItsError()
+        public void RejectedUploadShowsItsError()
         {
             string token = (string)MailMergeApp.apiClient.Configuration.BearerToken;
             // the Web API no longer takes the token of the start
@@ -196,7 +196,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M8_SavedSpreadsheetAttachmentIsUploadedWithoutAskingAndTheProgramEndsWithExcel()
+        public void SavedSpreadsheetAttachmentIsUploadedWithoutAskingAndTheProgramEndsWithExcel()
         {
             string content = "Budget " + Guid.NewGuid();
             string file = Path.Combine(run.Folder, "budget.xlsx");
@@ -213,7 +213,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M9_FieldListInsertsTheChosenFieldAtTheCaret()
+        public void FieldListInsertsTheChosenFieldAtTheCaret()
         {
             string text = null, value = null;
             run.Run(run.Amm("EditTemplate", letter, false),
@@ -243,7 +243,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M10_PrintButtonPrintsTheMergedDocument()
+        public void PrintButtonPrintsTheMergedDocument()
         {
             string printer = Path.Combine(run.Folder, "printer");
             run.Run(run.Amm("Save", letter, false),
@@ -257,7 +257,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M11_AddInRecordsTheMergedDocumentsHistoryThroughTheChannel()
+        public void AddInRecordsTheMergedDocumentsHistoryThroughTheChannel()
         {
             string copy = Path.Combine(run.Folder, "sent.doc");
             File.WriteAllText(copy, "sent copy");
@@ -281,7 +281,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M12_StartSignsInForABearerToken()
+        public void StartSignsInForABearerToken()
         {
             new MailMergeApp(Path.Combine(run.Folder, "none.amm")).Dispose();
 
@@ -291,7 +291,7 @@ namespace Bravedor.Tests.MailMerger
         }
 
         [Fact]
-        public void M12_StartWithoutAddressBooksRunsWithoutAToken()
+        public void StartWithoutAddressBooksRunsWithoutAToken()
         {
             Registry.CurrentUser.DeleteSubKeyTree(WebOutlookAddressBookService.REGISTRY_KEY, false);
             try
