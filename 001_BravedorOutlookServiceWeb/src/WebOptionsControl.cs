@@ -105,7 +105,7 @@ namespace Bravedor.Outlook.Service.Web
                 // The combo holds localized text, so the enum value is recovered by mapping that
                 // text back through Localization.
                 this.configService.DefaultSendRecordHistoryOption =
-                    (RecordHistoryOption)(object)Localization.GetValue(typeof(RecordHistoryOption), this.historyOptionCbo.SelectedItem.ToString());
+                    (RecordHistoryOption)Localization.GetValue(typeof(RecordHistoryOption), this.historyOptionCbo.SelectedItem.ToString());
                 // Moving the baseline to the saved index keeps the same change from being reported
                 // again.
                 this.recordHistoryOptionConfiguredIndex = this.historyOptionCbo.SelectedIndex;

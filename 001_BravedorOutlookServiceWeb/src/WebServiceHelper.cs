@@ -270,7 +270,7 @@ namespace Bravedor.Outlook.Service.Web
             {
                 for (int i = 0; i < l.Count; ++i)
                 {
-                    WebDatabaseInfo a = (WebDatabaseInfo)(object)l[i];
+                    WebDatabaseInfo a = (WebDatabaseInfo)l[i];
                     if (a.Database.Equals(databaseInfo.Database).Equals(true))
                     {
                         webDatabaseInfo = a;

@@ -219,7 +219,7 @@ namespace BRAVEDORMailMerger
         private static string Decrypt(string inpass)
         {
             string result = string.Empty;
-            Security secy = new Security();
+            Security secy;
             DebugHelper.InitDebugSession(out secy);
 
             result = secy.Decrypt(inpass);
@@ -362,7 +362,7 @@ namespace BRAVEDORMailMerger
                     subKey.Close();
 
                     string rawData = string.Format("{0}|{1}|{2}|{3}|{4}", host, db, user, password, true.ToString());
-                    Security secy = new Security();
+                    Security secy;
                     DebugHelper.InitDebugSession(out secy);
                     retVal = secy.EncryptToString(rawData);
                 }
@@ -1064,10 +1064,8 @@ namespace BRAVEDORMailMerger
 
         private void SaveDocumentTest()
         {
-            string serverFilename = string.Empty;
-            serverFilename = @"C:\Spirit Animal\Holding Pen\BackdoorCurveBall.adt";
-            string clientFilename = string.Empty;
-            clientFilename = @"C:\Users\Public\Documents\Bravedor Databases\USWNT\USWNT-database files\Templates\SplitFingerFastBall.adt";
+            string serverFilename = @"C:\Spirit Animal\Holding Pen\BackdoorCurveBall.adt";
+            string clientFilename = @"C:\Users\Public\Documents\Bravedor Databases\USWNT\USWNT-database files\Templates\SplitFingerFastBall.adt";
 
             SaveDocument(serverFilename, clientFilename);
         }
@@ -1112,7 +1110,6 @@ namespace BRAVEDORMailMerger
                     Trace.WriteEvent("MailMerger Calling Web API to save a document", EventLogEntryType.Information, TraceCategory.SHL_COMPONENT, 52577, "");
                     var result = httpClient.PostAsync(url, form, MailMergeApp.cancellationToken);
 
-                    bool ok = result.Result.IsSuccessStatusCode;
                     Trace.WriteEvent(@"MailMerger Called Web API to save a document. Status was: " + result.Result.StatusCode.ToString(), EventLogEntryType.Information, TraceCategory.SHL_COMPONENT, 52577, "");
                     result.Result.EnsureSuccessStatusCode();
 

@@ -150,7 +150,7 @@ namespace BRAVEDORMailMerger
                 }
                 // Excel and PowerPoint failures are only reported above, so the upload still runs;
                 // a Word failure skips it.
-                app.SaveDocument(documentName.ToString(), serverFilename);
+                app.SaveDocument(documentName, serverFilename);
             }
             catch (Exception ex)
             {
